@@ -546,7 +546,7 @@ namespace CalriTix.MyClass
 
                     //バスの取得
                     string strDir = ClsDB.GetSysavelRoot();
-                    string strDir2 = strDir + "\\sysavelHS\\" + kyokaID;
+                    string strDir2 = strDir + "\\SysavelHS\\" + kyokaID;
                     string strCateFile = strDir2 + "\\print_category.xml";
                     strTag = "";
                     // For prints the category code comes from column 2 and is looked up in

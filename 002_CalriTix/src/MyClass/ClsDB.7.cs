@@ -6,7 +6,6 @@ using System.Data.OleDb;
 using System.Data.SqlServerCe;
 using System.Windows.Forms;
 using System.IO;
-using CalriTix.MyForm;
 
 
 namespace CalriTix.MyClass
@@ -580,7 +579,7 @@ namespace CalriTix.MyClass
             sRoot = GetSysavelRootOld();
             // The database sits under the old root, not under GetSysavelRoot, so it can be read
             // while the new installation exists.
-            cnnString = "Data Source=" + sRoot + @"\keirinkanHS\Configure.sdf;Password=;Persist Security Info=False";
+            cnnString = "Data Source=" + sRoot + @"\SysavelHS\Configure.sdf;Password=;Persist Security Info=False";
 
             return cnnString;
         }
@@ -592,7 +591,7 @@ namespace CalriTix.MyClass
             string sRoot;
             sRoot = GetSysavelRootOld();
             // Each kyoka has its own Repository.sdf under the old root.
-            cnnString = "Data Source=" + sRoot + @"\keirinkanHS\" + kyokaID + @"\Repository.sdf;Password=;Persist Security Info=False";
+            cnnString = "Data Source=" + sRoot + @"\SysavelHS\" + kyokaID + @"\Repository.sdf;Password=;Persist Security Info=False";
 
             return cnnString;
         }
@@ -604,7 +603,7 @@ namespace CalriTix.MyClass
             string sRoot;
             sRoot = GetSysavelRoot();
             // Unlike the two methods above, this uses the current root rather than the old one.
-            cnnString = "Data Source=" + sRoot + @"\keirinkanHS\TEMP\Repository.sdf;Password=;Persist Security Info=False";
+            cnnString = "Data Source=" + sRoot + @"\SysavelHS\TEMP\Repository.sdf;Password=;Persist Security Info=False";
 
             return cnnString;
         }

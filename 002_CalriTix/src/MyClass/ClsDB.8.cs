@@ -413,7 +413,7 @@ namespace CalriTix.MyClass
             // absent.
             if (!File.Exists(filePath) && strFileName == "settings.txt") { return ""; }
 
-            string networkPath = Globals.ThisAddIn.NetworkPath + @"\KeirinkanDB\" + Globals.ThisAddIn.CurrentGakkouID  + @"\" + strFileName;
+            string networkPath = Globals.ThisAddIn.NetworkPath + @"\SysavelDB\" + Globals.ThisAddIn.CurrentGakkouID  + @"\" + strFileName;
 
             //パブリックユーザー(ローカルのみ)への書き込み
             try
@@ -438,7 +438,7 @@ namespace CalriTix.MyClass
                 string machinename = System.Environment.MachineName;
                 // The backup name is prefixed with the machine name, so several PCs of one school
                 // keep separate Users.txt copies on the share.
-                string strUserBackuppath = Globals.ThisAddIn.NetworkPath + @"\KeirinkanDB\" + Globals.ThisAddIn.CurrentGakkouID + @"\"+machinename+"_Users.txt";
+                string strUserBackuppath = Globals.ThisAddIn.NetworkPath + @"\SysavelDB\" + Globals.ThisAddIn.CurrentGakkouID + @"\"+machinename+"_Users.txt";
                 using (StreamWriter sw = new StreamWriter(strUserFile, false, System.Text.Encoding.GetEncoding("Shift_JIS")))
                 {
                     foreach (var o in Globals.ThisAddIn.UsersDic)
@@ -481,7 +481,7 @@ namespace CalriTix.MyClass
             string filePath = strRoot + "\\" + Globals.ThisAddIn.CurrentGakkouID + "\\" + strFileName;
             if (!File.Exists(filePath) && strFileName == "settings.txt") { return ""; }
 
-            string networkPath = Globals.ThisAddIn.NetworkPath + @"\KeirinkanDB\" + Globals.ThisAddIn.CurrentGakkouID + @"\" + strFileName;
+            string networkPath = Globals.ThisAddIn.NetworkPath + @"\SysavelDB\" + Globals.ThisAddIn.CurrentGakkouID + @"\" + strFileName;
 
             try
             {

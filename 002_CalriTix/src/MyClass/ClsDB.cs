@@ -40,9 +40,9 @@ namespace CalriTix.MyClass
 
            string strRootDir = GetSysavelRoot();
             // Example: root "C:\ProgramData\SysavelDB" gives Data
-            // Source=C:\ProgramData\SysavelDB\sysavelHS\Configure.sdf. This file holds the
+            // Source=C:\ProgramData\SysavelDB\SysavelHS\Configure.sdf. This file holds the
             // settings and repositories tables.
-            strConn = "Data Source=" + strRootDir + "\\sysavelHS\\Configure.sdf;Password=;Persist Security Info=False";
+            strConn = "Data Source=" + strRootDir + "\\SysavelHS\\Configure.sdf;Password=;Persist Security Info=False";
 
             return strConn;
         }
@@ -53,10 +53,10 @@ namespace CalriTix.MyClass
 
             string strRootDir = GetSysavelRoot();
             // This database sits directly in the subject folder, while GetConnectStringKyoka adds
-            // "\Current". For "MATH" the two paths are ...\sysavelHS\MATH\Repository.sdf and
-            // ...\sysavelHS\MATH\Current\Repository.sdf. kyokaID is inserted as given, with no
+            // "\Current". For "MATH" the two paths are ...\SysavelHS\MATH\Repository.sdf and
+            // ...\SysavelHS\MATH\Current\Repository.sdf. kyokaID is inserted as given, with no
             // case change.
-            strConn = "Data Source=" + strRootDir + "\\sysavelHS\\" + kyokaID + "\\Repository.sdf;Password=;Persist Security Info=False";
+            strConn = "Data Source=" + strRootDir + "\\SysavelHS\\" + kyokaID + "\\Repository.sdf;Password=;Persist Security Info=False";
 
             return strConn;
         }
@@ -67,7 +67,7 @@ namespace CalriTix.MyClass
             String strConn;
            
                 string strRootDir = GetSysavelRoot();
-                strConn = "Data Source=" + strRootDir + "\\sysavelHS\\" + kyokaID + "\\Current\\Repository.sdf;Password=;Persist Security Info=False";
+                strConn = "Data Source=" + strRootDir + "\\SysavelHS\\" + kyokaID + "\\Current\\Repository.sdf;Password=;Persist Security Info=False";
           
             return strConn;
         }
@@ -205,8 +205,8 @@ namespace CalriTix.MyClass
             string strRet = null;
             string strRootDir = GetSysavelRoot();
 
-            string appPath = strRootDir + "\\sysavelHS";
-            string tempPath = strRootDir + "\\sysavelHS\\TEMP";
+            string appPath = strRootDir + "\\SysavelHS";
+            string tempPath = strRootDir + "\\SysavelHS\\TEMP";
 
             // RootFolder and TempFolder are always computed from the root and never read from the
             // settings table. Values stored under these names with SetSettings are never returned

@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using Word = Microsoft.Office.Interop.Word;
+
+namespace CalriTix
+{
+    public partial class ThisAddIn : Microsoft.Office.Tools.Word.AddInBase
+    {
+        //設定情報（settings.txt）
+        public string UserID = "";
+        public string UserName = "";
+        public string UserPath = "";
+        public string NetworkPath = "";
+        public string LocalPath = "";
+        public string CurrentKyokaID = "";
+        public string InstallKyoka = "";
+        public string PrintTemplate = "";
+        public string PrintTemplate_M = "";
+        public string PrintTemplate_S = "";
+        public string CurrentGakkouID = "";
+        public Dictionary<string, string> UsersDic = new Dictionary<string, string>();
+
+        //画面・ドライブ
+        public string CD_DATA_PATH = "";
+        public float F_size;
+        public int W_size;
+
+        //状態
+        public bool KanrishaMode = false;
+        public bool MydataUpdate_F = false;
+
+        //Wordで編集中の文書
+        public string CurrentDocName = "";
+        public string OldWordName;
+        public string OldTitleName;
+
+        public Word.Application Application;
+    }
+
+    public sealed partial class Globals
+    {
+        private Globals() { }
+
+        public static ThisAddIn ThisAddIn { get; set; }
+    }
+}

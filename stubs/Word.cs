@@ -1,0 +1,93 @@
+// Stand-in for Microsoft.Office.Interop.Word: Word itself, a host that is not rebuilt here.
+// Only the members that the add-in calls. A document is the bytes of the file it was opened from
+// (an added one is empty); saving writes them to the file named.
+using System.Collections.Generic;
+using System.IO;
+
+namespace Microsoft.Office.Interop.Word
+{
+    public enum WdSaveFormat { wdFormatDocument = 0, wdFormatDocumentDefault = 16 }
+
+    public enum WdOpenFormat { wdOpenFormatAuto = 0, wdOpenFormatDocument = 1 }
+
+    public enum WdDocumentType { wdTypeDocument = 0 }
+
+    public class Application
+    {
+        public Application() { Documents = new Documents(this); }
+
+        public Documents Documents { get; private set; }
+
+        public Document ActiveDocument { get; internal set; }
+    }
+
+    public class Documents : IEnumerable<Document>
+    {
+        private readonly Application app;
+        private readonly List<Document> list = new List<Document>();
+
+        internal Documents(Application app) { this.app = app; }
+
+        public int Count { get { return list.Count; } }
+
+        public Document Add()
+        {
+            return Track(new Document(app, new byte[0], ""));
+        }
+
+        public Document Open(ref object FileName, ref object ConfirmConversions, ref object ReadOnly, ref object AddToRecentFiles,
+            ref object PasswordDocument, ref object PasswordTemplate, ref object Revert, ref object WritePasswordDocument,
+            ref object WritePasswordTemplate, ref object Format, ref object Encoding, ref object Visible,
+            ref object OpenAndRepair, ref object DocumentDirection, ref object NoEncodingDialog, ref object XMLTransform)
+        {
+            string path = (string)FileName;
+            return Track(new Document(app, File.ReadAllBytes(path), path));
+        }
+
+        private Document Track(Document d)
+        {
+            list.Add(d);
+            app.ActiveDocument = d;
+            return d;
+        }
+
+        public IEnumerator<Document> GetEnumerator() { return list.GetEnumerator(); }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return list.GetEnumerator(); }
+    }
+
+    public class Document
+    {
+        private readonly Application app;
+        private readonly byte[] content;
+
+        internal Document(Application app, byte[] content, string fullName)
+        {
+            this.app = app;
+            this.content = content;
+            FullName = fullName;
+        }
+
+        public string FullName { get; private set; }
+
+        public bool Saved { get; set; }
+
+        public void Activate() { app.ActiveDocument = this; }
+
+        public void SaveAs2(ref object FileName, object FileFormat)
+        {
+            FullName = (string)FileName;
+            File.WriteAllBytes(FullName, content);
+            Saved = true;
+        }
+
+        public void SaveAs2(ref object FileName, ref object FileFormat, ref object LockComments, ref object Password,
+            ref object AddToRecentFiles, ref object WritePassword, ref object ReadOnlyRecommended, ref object EmbedTrueTypeFonts,
+            ref object SaveNativePictureFormat, ref object SaveFormsData, ref object SaveAsAOCELetter, ref object Encoding,
+            ref object InsertLineBreaks, ref object AllowSubstitutions, ref object LineEnding, ref object AddBiDiMarks,
+            ref object CompatibilityMode)
+        {
+            SaveAs2(ref FileName, FileFormat);
+        }
+    }
+}

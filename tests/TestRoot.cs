@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using CalriTix;
+using CalriTix.MyClass;
+using Mono.Data.Sqlite;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// A root laid out as the installer leaves it, in a temporary folder, from the shipped schema:
+    /// SysavelHS\Configure.sdf, settings.txt, Users.txt and, per subject, Repository.sdf in the subject,
+    /// Current and user folders. Globals.ThisAddIn points ClsDB's root here.
+    /// </summary>
+    public sealed class TestRoot : IDisposable
+    {
+        public static readonly string Data = Path.Combine(Path.GetDirectoryName(new Uri(typeof(TestRoot).Assembly.CodeBase).LocalPath), "data");
+
+        public readonly string Root, Sys, Net, Out;
+        public const string User = "u01";
+
+        public TestRoot(params string[] subjects)
+        {
+            Root = Path.Combine(Path.GetTempPath(), "calritix-" + Guid.NewGuid().ToString("N"));
+            Sys = Path.Combine(Root, "SysavelHS");
+            Net = Path.Combine(Root, "net");
+            Out = Path.Combine(Root, "out");
+            Directory.CreateDirectory(Path.Combine(Sys, "TEMP"));
+            Directory.CreateDirectory(Path.Combine(Net, "SysavelDB", "SysavelHS"));
+            Directory.CreateDirectory(Path.Combine(Out, "SysavelDB", User));
+            File.Copy(Path.Combine(Data, "Configure.sdf"), Path.Combine(Sys, "Configure.sdf"));
+            Globals.ThisAddIn = new ThisAddIn
+            {
+                LocalPath = Root,
+                NetworkPath = Net,
+                UserPath = Out,
+                UserID = User,
+                UserName = "山田",
+                CurrentGakkouID = "SysavelHS",
+                CurrentKyokaID = subjects.Length > 0 ? subjects[0] : "",
+                InstallKyoka = string.Join("|", subjects),
+                PrintTemplate_M = "B5",
+                PrintTemplate_S = "B5",
+            };
+            Globals.ThisAddIn.UsersDic.Add(User, "山田");
+            foreach (string s in subjects)
+            {
+                foreach (string dir in new[] { s + "/Current", s, s + "/" + User })
+                {
+                    Directory.CreateDirectory(Path.Combine(Sys, dir, "templates"));
+                    Directory.CreateDirectory(Path.Combine(Sys, dir, "names"));
+                    File.Copy(Path.Combine(Data, "Repository.sdf"), Path.Combine(Sys, dir, "Repository.sdf"), true);
+                }
+                // GridTbl is made by the add-in's own MakeGridTbl in Current, then copied beside it.
+                ClsDB.MakeGridTbl(s);
+                File.Copy(Db(s + "/Current/Repository.sdf"), Db(s + "/Repository.sdf"), true);
+                File.Copy(Db(s + "/Current/Repository.sdf"), Db(s + "/" + User + "/Repository.sdf"), true);
+            }
+        }
+
+        public string Db(string relative) { return Path.Combine(Sys, relative); }
+
+        public static string Conn(string file) { return "Data Source=" + file + ";Password=;Persist Security Info=False"; }
+
+        /// <summary>Runs SQL straight on a database file, past the code under test.</summary>
+        public static object Sql(string file, string sql, params object[] args)
+        {
+            using (var cn = new SqliteConnection("Data Source=" + file))
+            {
+                cn.Open();
+                var cmd = new SqliteCommand(sql, cn);
+                for (int i = 0; i < args.Length; i++) cmd.Parameters.Add(new SqliteParameter("@p" + i, args[i]));
+                return cmd.ExecuteScalar();
+            }
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(Root, true); } catch { }
+        }
+    }
+
+    /// <summary>
+    /// Answers the message boxes that the code under test shows on this thread and records their texts.
+    /// </summary>
+    public sealed class Answer : IDisposable
+    {
+        public readonly List<string> Texts = new List<string>();
+        private readonly Timer timer = new Timer { Interval = 50 };
+        private readonly DialogResult reply;
+
+        public Answer(DialogResult reply = DialogResult.Yes)
+        {
+            this.reply = reply;
+            timer.Tick += delegate { Close(); };
+            timer.Start();
+        }
+
+        private void Close()
+        {
+            foreach (Form f in new List<Form>(Application.OpenForms.Cast()))
+            {
+                if (f.GetType().Name != "MessageBoxForm") continue;
+                FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                Texts.Add((string)text.GetValue(f));
+                f.DialogResult = reply;
+            }
+        }
+
+        public string All { get { return string.Join("\n", Texts); } }
+
+        public void Dispose() { timer.Dispose(); }
+    }
+
+    static class FormsExtensions
+    {
+        public static IEnumerable<Form> Cast(this FormCollection forms)
+        {
+            foreach (Form f in forms) yield return f;
+        }
+    }
+}
