@@ -93,7 +93,7 @@ namespace WindowsFormsApplication1
             IsVista78 = false;
 
             //OSの確認
-            if (os.Platform != PlatformID.Win32NT)
+            if (os.Platform != PlatformID.Win32NT && Type.GetType("Mono.Runtime") == null)
             {
                 MessageBox.Show("このシステムは、OSが [Windows XP(SP3)/Vista/7]でないと動作いたしません。");
                 IsAboat = true;
@@ -556,10 +556,9 @@ namespace WindowsFormsApplication1
                     tstfolderPath = oldSystemPath + "\\SysavelHS\\" + strkyoka + "\\Repository.sdf";
                     if (System.IO.File.Exists(tstfolderPath) == false)
                     {
-                        // This clears the flag at the row's position in the subject table, not at
-                        // the subject's own slot. A subject marked 1 by the switch above can
-                        // therefore stay marked even when its Repository.sdf is missing.
-                        arrayn[j] = 0;
+                        // This clears the subject's own slot, so a subject whose Repository.sdf is
+                        // missing is not moved.
+                        arrayn[Array.IndexOf(arrays, strkyoka)] = 0;
                         string strForErrMessage;
                         strForErrMessage = ClsDB.SetKyokaUnInstalled2(strkyoka);
                     }
@@ -1018,7 +1017,7 @@ namespace WindowsFormsApplication1
             {
                 return true;
             }
-            string filefolder = inFolder.Substring(inFolder.LastIndexOf("\\") + 1);
+            string filefolder = Path.GetFileName(inFolder);
             for (int i = 0; i < ExList.Count; i++)
             {
                 string test = (string)ExList[i];

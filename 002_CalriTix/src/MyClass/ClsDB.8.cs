@@ -598,9 +598,9 @@ namespace CalriTix.MyClass
         public static bool IsExFolder(string inFolder, ArrayList ExList)
         {
             bool ret = false;
-            // Only the text after the last backslash is compared, with exact, case-sensitive
+            // Only the last path segment is compared, with exact, case-sensitive
             // string equality.
-            string chkFolder = inFolder.Substring(inFolder.LastIndexOf("\\") + 1);
+            string chkFolder = Path.GetFileName(inFolder);
             for (int i = 0; i < ExList.Count; i++)
             {
                 if (chkFolder == (string)ExList[i])
@@ -736,96 +736,5 @@ namespace CalriTix.MyClass
         }
         
         #endregion
-
-        /// <summary>
-        /// This is a plain holder of settings values with no logic of its own. It carries no print
-        /// template fields, unlike the keys written by SetSettei.
-        /// </summary>
-        public class DbSettings
-        {
-            //設定項目
-            private string _UserID;
-            private string _UserName;
-            private string _UserPath;
-            private string _NetworkPath;
-            private string _LocalPath;
-            private string _CurrentKyoka;
-            private string _InstallKyoka;
-            private string _InstallKamoku;
-
-            /// <summary>
-            /// ユーザIDを取得または設定
-            /// </summary>
-            public string UserID
-            {
-                get { return _UserID; }
-                set { _UserID = value; }
-            }
-
-            /// <summary>
-            /// 名前を取得または設定
-            /// </summary>
-            public string UserName
-            {
-                get { return _UserName; }
-                set { _UserName = value; }
-            }
-
-            /// <summary>
-            /// ローカルドライブ名を取得または設定
-            /// </summary>
-            public string UserPath
-            {
-                get { return _UserPath; }
-                set { _UserPath = value; }
-            }
-
-            /// <summary>
-            /// ネットワークパスを取得または設定
-            /// </summary>
-            public string NetworkPath
-            {
-                get { return _NetworkPath; }
-                set { _NetworkPath = value; }
-            }
-
-            /// <summary>
-            /// ローカルパスを取得または設定
-            /// </summary>
-            public string LocalPath
-            {
-                get { return _LocalPath; }
-                set { _LocalPath = value; }
-            }
-
-            /// <summary>
-            /// 現在教科コードを取得または設定
-            /// </summary>
-            public string CurrentKyoka
-            {
-                get { return _CurrentKyoka; }
-                set { _CurrentKyoka = value; }
-            }
-
-            /// <summary>
-            /// 初期導入教科コードを取得または設定
-            /// </summary>
-            public string InstallKyoka
-            {
-                get { return _InstallKyoka; }
-                set { _InstallKyoka = value; }
-            }
-
-            /// <summary>
-            /// 初期導入科目コードを取得または設定
-            /// </summary>
-            public string InstallKamoku
-            {
-                get { return _InstallKamoku; }
-                set { _InstallKamoku = value; }
-            }
-
-
-        }
     }
 }

@@ -178,7 +178,7 @@ namespace CalriTix.UserForms
 
             // Only the last path segment is compared, and the comparison ignores case. An entry
             // therefore excludes a file or folder of that name at any depth.
-            string compareStr = inFolder.Substring(inFolder.LastIndexOf("\\") + 1);
+            string compareStr = Path.GetFileName(inFolder);
 
             // Every entry in ExList must be a string. With an empty list, only the Thumbs.db rule
             // applies.
