@@ -1,7 +1,10 @@
 // Stand-in for Microsoft.Office.Interop.Word: Word itself, a host that is not rebuilt here.
 // Only the members that the add-in calls. A document is the bytes of the file it was opened from
-// (an added one is empty); saving writes them to the file named.
+// (an added one is empty); saving writes them to the file named. Word renders pages, and this
+// stand-in is no renderer: a page's picture is a blank page.
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 
 namespace Microsoft.Office.Interop.Word
@@ -44,6 +47,12 @@ namespace Microsoft.Office.Interop.Word
             return Track(new Document(app, File.ReadAllBytes(path), path));
         }
 
+        internal void Remove(Document d)
+        {
+            list.Remove(d);
+            app.ActiveDocument = list.Count > 0 ? list[list.Count - 1] : null;
+        }
+
         private Document Track(Document d)
         {
             list.Add(d);
@@ -74,6 +83,13 @@ namespace Microsoft.Office.Interop.Word
 
         public void Activate() { app.ActiveDocument = this; }
 
+        public Window ActiveWindow { get { return new Window(); } }
+
+        public void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument)
+        {
+            app.Documents.Remove(this);
+        }
+
         public void SaveAs2(ref object FileName, object FileFormat)
         {
             FullName = (string)FileName;
@@ -88,6 +104,44 @@ namespace Microsoft.Office.Interop.Word
             ref object CompatibilityMode)
         {
             SaveAs2(ref FileName, FileFormat);
+        }
+    }
+
+    public class Window
+    {
+        public Panes Panes { get { return new Panes(); } }
+    }
+
+    public class Panes
+    {
+        public Pane this[int index] { get { return new Pane(); } }
+    }
+
+    public class Pane
+    {
+        public Pages Pages { get { return new Pages(); } }
+    }
+
+    public class Pages
+    {
+        public Page this[int index] { get { return new Page(); } }
+    }
+
+    public class Page
+    {
+        /// <summary>The page's picture: a blank A4 page (as PNG bytes).</summary>
+        public object EnhMetaFileBits
+        {
+            get
+            {
+                using (Bitmap page = new Bitmap(210, 297))
+                using (MemoryStream ms = new MemoryStream())
+                {
+                    using (Graphics g = Graphics.FromImage(page)) g.Clear(Color.White);
+                    page.Save(ms, ImageFormat.Png);
+                    return ms.ToArray();
+                }
+            }
         }
     }
 }

@@ -124,3 +124,28 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    /// <summary>The add-in started as Word starts it, on a TestRoot, and its settings dialog opened from the ribbon.</summary>
+    public static class AddIn
+    {
+        public static CalriTix.UserForms.Form_Settings Open(TestRoot root)
+        {
+            File.WriteAllText(Path.Combine(root.Sys, "settings.txt"),
+                "UserID＝u01\r\nUserName＝山田\r\nUserPath＝" + root.Out + "\r\nNetworkPath＝" + root.Net + "\r\nLocalPath＝" + root.Root +
+                "\r\nCurrentKyoka＝" + Globals.ThisAddIn.CurrentKyokaID + "\r\nInstallKyoka＝" + Globals.ThisAddIn.InstallKyoka + "\r\nPrintTemplate_M＝B5\r\nPrintTemplate_S＝B5\r\n",
+                System.Text.Encoding.GetEncoding("Shift_JIS"));
+            File.WriteAllText(Path.Combine(root.Sys, "Users.txt"), "u01|山田\r\n", System.Text.Encoding.GetEncoding("Shift_JIS"));
+            var addIn = new ThisAddIn { LocalPath = root.Root, Application = new Microsoft.Office.Interop.Word.Application() };
+            addIn.OnStartup();
+            Globals.Ribbons.Ribbon1.button_Settings.PerformClick();
+            return addIn.formSettings;
+        }
+
+        public static T Field<T>(object form, string name)
+        {
+            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+    }
+}

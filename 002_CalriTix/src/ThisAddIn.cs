@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Forms;
+using CalriTix.MyClass;
 using Word = Microsoft.Office.Interop.Word;
 
 namespace CalriTix
@@ -35,6 +37,26 @@ namespace CalriTix
         public string OldTitleName;
 
         public Word.Application Application;
+        public UserForms.Form_Settings formSettings;
+
+        public ThisAddIn()
+        {
+            Globals.ThisAddIn = this;
+            this.Startup += new EventHandler(ThisAddIn_Startup);
+        }
+
+        private void ThisAddIn_Startup(object sender, EventArgs e)
+        {
+            // インストーラが書いた設定（SysavelHS\settings.txt, Users.txt）を読み込む
+            CurrentGakkouID = "SysavelHS";
+            string strMsg = ClsDB.GetSettei("settings.txt");
+            if (strMsg != "")
+            {
+                MessageBox.Show(strMsg);
+            }
+            Globals.Ribbons = new ThisRibbonCollection();
+            Globals.Ribbons.Ribbon1 = new Ribbon1();
+        }
     }
 
     public sealed partial class Globals
@@ -42,5 +64,12 @@ namespace CalriTix
         private Globals() { }
 
         public static ThisAddIn ThisAddIn { get; set; }
+
+        public static ThisRibbonCollection Ribbons { get; set; }
+    }
+
+    public sealed partial class ThisRibbonCollection
+    {
+        public Ribbon1 Ribbon1 { get; set; }
     }
 }

@@ -210,7 +210,7 @@ namespace CalriTix.UserForms
                         // Full control is granted to the current domain user before each delete,
                         // so files with restrictive permissions can be removed. A file that still
                         // cannot be deleted is skipped silently.
-                        ClsWord.AddFileSecurity(file, userDomainName,
+                        ClsDB.AddFileSecurity(file, userDomainName,
                                   FileSystemRights.FullControl,
                                   AccessControlType.Allow);
                         File.Delete(file);

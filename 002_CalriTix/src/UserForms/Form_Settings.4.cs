@@ -395,7 +395,7 @@ namespace CalriTix.UserForms {
                 foreach (String fileSrc in Directory.GetFiles(targetDir + @"\", motoID + "*")) {
                     String fileDest;
                     try {
-                        ClsWord.AddFileSecurity(fileSrc, DomainAndUserName, FileSystemRights.FullControl, AccessControlType.Allow);
+                        ClsDB.AddFileSecurity(fileSrc, DomainAndUserName, FileSystemRights.FullControl, AccessControlType.Allow);
                         // Replace acts on the whole path string. Any occurrence of motoID in the
                         // folder part is rewritten too.
                         fileDest = fileSrc.Replace(motoID, sakiID);
