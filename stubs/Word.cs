@@ -15,9 +15,21 @@ namespace Microsoft.Office.Interop.Word
 
     public enum WdDocumentType { wdTypeDocument = 0 }
 
+    public delegate void ApplicationEvents4_DocumentBeforeSaveEventHandler(Document Doc, ref bool SaveAsUI, ref bool Cancel);
+
     public class Application
     {
         public Application() { Documents = new Documents(this); }
+
+        /// <summary>Raised when the user saves a document (Document.Save), before it is written.</summary>
+        public event ApplicationEvents4_DocumentBeforeSaveEventHandler DocumentBeforeSave;
+
+        internal bool BeforeSave(Document doc)
+        {
+            bool saveAsUI = false, cancel = false;
+            if (DocumentBeforeSave != null) DocumentBeforeSave(doc, ref saveAsUI, ref cancel);
+            return !cancel;
+        }
 
         public Documents Documents { get; private set; }
 
@@ -88,6 +100,16 @@ namespace Microsoft.Office.Interop.Word
         public void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument)
         {
             app.Documents.Remove(this);
+        }
+
+        /// <summary>The user's save (上書き保存): Word's save event, then the file is written.</summary>
+        public void Save()
+        {
+            if (app.BeforeSave(this))
+            {
+                File.WriteAllBytes(FullName, content);
+                Saved = true;
+            }
         }
 
         public void SaveAs2(ref object FileName, object FileFormat)

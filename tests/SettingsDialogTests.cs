@@ -93,8 +93,7 @@ namespace Tests
             {
                 foreach (Form f in Application.OpenForms)
                 {
-                    if (!(f is Form_KanriPassWord)) continue;
-                    timer.Stop();
+                    if (!(f is Form_KanriPassWord) || !f.Visible) continue;
                     f.Controls.Find("textBoxPassWord", false)[0].Text = password;
                     using (new Answer(DialogResult.OK))
                         ((Button)f.Controls.Find("buttonOK", false)[0]).PerformClick();

@@ -143,9 +143,48 @@ namespace Tests
             return addIn.formSettings;
         }
 
+        /// <summary>Clicks a button of the dialog as the user does, through its Click event.</summary>
+        public static void Click(object form, string button)
+        {
+            typeof(Button).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Field<Button>(form, button), new object[] { EventArgs.Empty });
+        }
+
         public static T Field<T>(object form, string name)
         {
             return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
+    }
+}
+
+namespace Tests
+{
+    /// <summary>Answers the next file or folder dialog that the code under test opens with the given path.</summary>
+    public sealed class Pick : IDisposable
+    {
+        private readonly Timer timer = new Timer { Interval = 50 };
+        const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        public Pick(CommonDialog dialog, string path)
+        {
+            if (dialog is FileDialog) ((FileDialog)dialog).InitialDirectory = Path.GetDirectoryName(path);
+            timer.Tick += delegate
+            {
+                Form form = (Form)typeof(CommonDialog).GetField("form", Any).GetValue(dialog);
+                if (form == null || !form.Visible) return;
+                if (dialog is FileDialog)
+                {
+                    ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Any).GetValue(dialog)).Text = path;
+                    ((Button)typeof(FileDialog).GetField("openSaveButton", Any).GetValue(dialog)).PerformClick();
+                }
+                else
+                {
+                    typeof(FolderBrowserDialog).GetField("selectedPath", Any).SetValue(dialog, path);
+                    form.DialogResult = DialogResult.OK;
+                }
+            };
+            timer.Start();
+        }
+
+        public void Dispose() { timer.Dispose(); }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Windows.Forms;
 using CalriTix.MyClass;
 using Word = Microsoft.Office.Interop.Word;
@@ -56,6 +57,49 @@ namespace CalriTix
             }
             Globals.Ribbons = new ThisRibbonCollection();
             Globals.Ribbons.Ribbon1 = new Ribbon1();
+            Application.DocumentBeforeSave += new Word.ApplicationEvents4_DocumentBeforeSaveEventHandler(Application_DocumentBeforeSave);
+        }
+
+        private bool Saving = false;
+
+        /// <summary>
+        /// 設定画面からWordで新規作成・編集した書式・名前欄（TEMPのCurrentDocName）が保存されたとき、
+        /// 新規は教科のtemplates・namesフォルダへコピーしてグリッドに追加し、編集は元のファイルに上書きする。
+        /// </summary>
+        private void Application_DocumentBeforeSave(Word.Document Doc, ref bool SaveAsUI, ref bool Cancel)
+        {
+            string strFile = Doc.FullName;
+            if (Saving || formSettings == null || CurrentDocName == "" || Path.GetFileName(strFile) != CurrentDocName)
+            {
+                return;
+            }
+            // 先に保存してからコピーする
+            Cancel = true;
+            Saving = true;
+            object fileName = strFile;
+            Doc.SaveAs2(ref fileName, Word.WdSaveFormat.wdFormatDocumentDefault);
+            Saving = false;
+
+            if (OldWordName != null)
+            {
+                File.Copy(strFile, OldWordName, true);
+                return;
+            }
+            string strTitle = Path.GetFileNameWithoutExtension(strFile);
+            string strFolder = ClsDB.GetSysavelRoot() + "\\SysavelHS\\" + CurrentKyokaID + (strTitle.StartsWith("書式") ? "\\templates" : "\\names");
+            string strDest = strFolder + "\\" + Path.GetFileName(strFile);
+            File.Copy(strFile, strDest, true);
+            if (strTitle.StartsWith("書式"))
+            {
+                formSettings.SetGridView1(strTitle, strDest);
+            }
+            else
+            {
+                ClsWord.CreatePreview(strDest, strFolder, strTitle);
+                formSettings.SetGridView2(strTitle, strDest);
+            }
+            // 以後の保存はこのファイルの編集
+            OldWordName = strDest;
         }
     }
 

@@ -400,6 +400,15 @@ namespace CalriTix.UserForms
                         string rootPath = CalriTix.MyClass.ClsDB.GetSysavelRoot();
                         // ルートフォルダを{root}に置き換える
                         strP = strP.Replace(rootPath, "{root}");
+                        // 保存前に追加した行は同じIDを持つので、2行目からは新しいIDにする
+                        for (int j = 0; j < i; j++)
+                        {
+                            if (dg.Rows[j].Cells[0].Value.ToString() == strID)
+                            {
+                                strID = new SqlCeCommand("SELECT Max(id) + 1 FROM " + strT, con).ExecuteScalar().ToString();
+                                dg.Rows[i].Cells[0].Value = strID;
+                            }
+                        }
 
                         strSQL = "SELECT Count(*) from " + strT + " WHERE id = @QID";
                         SqlCeCommand cmd = new SqlCeCommand(strSQL, con);

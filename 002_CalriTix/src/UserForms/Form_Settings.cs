@@ -567,6 +567,7 @@ namespace CalriTix.UserForms
             // list is still marked as changed.
             Microsoft.Office.Interop.Word.Document doc = Globals.ThisAddIn.Application.Documents.Add();
 
+            Globals.ThisAddIn.OldWordName = null;
             string dummyname = MyClass.ClsWord.GetNewDocumentName("名前欄") + ".docx";
             Globals.ThisAddIn.CurrentDocName = dummyname; // 作成したファイル名を保存
             string tempFolder = MyClass.ClsDB.GetSettings("TempFolder");
