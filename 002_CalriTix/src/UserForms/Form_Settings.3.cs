@@ -363,7 +363,7 @@ namespace CalriTix.UserForms
                 // FirstCapital before it is used in paths.
                 string KyokaID = FirstCapital(KyokaID_List[i]);
                 //塾支援マイデータ
-                string srcFol = LocalPath + @"\KeirinkanHS\" + KyokaID + @"\" + userID;
+                string srcFol = LocalPath + @"\SysavelHS\" + KyokaID + @"\" + userID;
                 // Whether the local subject folder exists is recorded before srcFol is reused. It
                 // decides whether the DB part below is backed up.
                 bool flg = Directory.Exists(srcFol);
@@ -382,7 +382,7 @@ namespace CalriTix.UserForms
                     string userPath = Globals.ThisAddIn.UserPath;
                     // The DATA copy comes from UserPath, not from LocalPath. It is copied again
                     // for every subject in the list.
-                    srcFol = userPath + @"\KeirinkanDB\" + userID;
+                    srcFol = userPath + @"\SysavelDB\" + userID;
                     progressBar2.Visible = true;
                     CopyDirectory(srcFol + @"\", destFol + @"\", true);
                     progressBar2.Visible = false;
@@ -395,7 +395,7 @@ namespace CalriTix.UserForms
                         {
                             Directory.CreateDirectory(destFol);
                         }
-                        srcFol = LocalPath + @"\KeirinkanHS\" + KyokaID + @"\" + userID;
+                        srcFol = LocalPath + @"\SysavelHS\" + KyokaID + @"\" + userID;
                         progressBar2.Visible = true;
                         CopyDirectory(srcFol + @"\", destFol + @"\", true);
                         progressBar2.Visible = false;
@@ -495,7 +495,7 @@ namespace CalriTix.UserForms
                 {
                     string KyokaID = FirstCapital(KyokaID_List[j]);
                     //塾支援マイデータ
-                    string srcFol = LocalPath + @"\KeirinkanHS\" + KyokaID + @"\" + userID;
+                    string srcFol = LocalPath + @"\SysavelHS\" + KyokaID + @"\" + userID;
                     bool flg1 = Directory.Exists(srcFol);
                     string destFol = folName + "\\" + KyokaID + "_退避";
                     bool flg3 = Directory.Exists(destFol);
@@ -551,7 +551,7 @@ namespace CalriTix.UserForms
 
                 string KyokaID = FirstCapital(KyokaID_List[j]);
                 //塾支援マイデータ
-                string srcFol = LocalPath + @"\KeirinkanHS\" + KyokaID + @"\" + userID;
+                string srcFol = LocalPath + @"\SysavelHS\" + KyokaID + @"\" + userID;
 
                 bool flg1 = Directory.Exists(srcFol);
 
@@ -664,7 +664,7 @@ namespace CalriTix.UserForms
                 "my_print", true);//マイプリント
             string srcFol
                 = CalriTix.MyClass.ClsDB.GetSysavelRoot()
-                + @"\KeirinkanHS\" + kyokaId;                   //ユーザーフォルダ
+                + @"\SysavelHS\" + kyokaId;                   //ユーザーフォルダ
             string destFol = 
                 kyokaRoot + "\\" + kyokaId;                     //ユーザーフォルダ
             //退避先に教科フォルダがない場合作成
@@ -676,7 +676,7 @@ namespace CalriTix.UserForms
             //ドキュメントフォルダー▼SysavelHS▼教科フォルダー▼Repository.sdf
             srcFol
                 = CalriTix.MyClass.ClsDB.GetSysavelRoot()
-                + @"\KeirinkanHS\" + kyokaId + @"\Repository.sdf";//ユーザーフォルダ
+                + @"\SysavelHS\" + kyokaId + @"\Repository.sdf";//ユーザーフォルダ
             destFol
                 = kyokaRoot + @"\" + kyokaId + @"\Repository.sdf";//ユーザーフォルダ
             // The subject Repository.sdf is copied before the folders and overwrites an existing
@@ -686,7 +686,7 @@ namespace CalriTix.UserForms
             //ドキュメントフォルダー▼SysavelHS▼教科フォルダー▼namesフォルダー内を退避フォルダへ
             srcFol
                 = CalriTix.MyClass.ClsDB.GetSysavelRoot()
-                + @"\KeirinkanHS\" + kyokaId + @"\names";//ユーザーフォルダ
+                + @"\SysavelHS\" + kyokaId + @"\names";//ユーザーフォルダ
             destFol
                 = kyokaRoot + @"\" + kyokaId + @"\names";//ユーザーフォルダ
             //退避先に問題集ごとがない場合作成
@@ -698,7 +698,7 @@ namespace CalriTix.UserForms
             CopyDirectory(srcFol + @"\", destFol + @"\", true);
             progressBar2.Visible = false;
             //ドキュメントフォルダー▼SysavelHS▼教科フォルダー▼templatesフォルダー内を退避フォルダへ
-            srcFol = CalriTix.MyClass.ClsDB.GetSysavelRoot() + @"\KeirinkanHS\" 
+            srcFol = CalriTix.MyClass.ClsDB.GetSysavelRoot() + @"\SysavelHS\" 
                 + kyokaId + @"\templates";//ユーザーフォルダ
             destFol = kyokaRoot + @"\" + kyokaId + @"\templates";//ユーザーフォルダ
             //退避先に問題集ごとがない場合作成
@@ -786,7 +786,7 @@ namespace CalriTix.UserForms
             //退避フォルダのnamesフォルダー内をドキュメントフォルダー▼SysavelHS▼教科フォルダーへ
             string srcFol
                 = CalriTix.MyClass.ClsDB.GetSysavelRoot()
-                + @"\KeirinkanHS\" + kyokaId + @"\names";//ユーザーフォルダ
+                + @"\SysavelHS\" + kyokaId + @"\names";//ユーザーフォルダ
             string destFol
                 = kyokaRoot + @"\" + kyokaId + @"\names";//ユーザーフォルダ
             progressBar2.Visible = true;
@@ -795,7 +795,7 @@ namespace CalriTix.UserForms
             CopyDirectory(destFol + @"\", srcFol + @"\", true);
             progressBar2.Visible = false;
             //退避フォルダのtemplatesフォルダー内をドキュメントフォルダー▼SysavelHS▼教科フォルダーへ
-            srcFol = CalriTix.MyClass.ClsDB.GetSysavelRoot() + @"\KeirinkanHS\"
+            srcFol = CalriTix.MyClass.ClsDB.GetSysavelRoot() + @"\SysavelHS\"
                 + kyokaId + @"\templates";//ユーザーフォルダ
             destFol = kyokaRoot + @"\" + kyokaId + @"\templates";//ユーザーフォルダ
             progressBar2.Visible = true;

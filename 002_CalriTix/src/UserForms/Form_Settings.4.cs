@@ -519,8 +519,7 @@ namespace CalriTix.UserForms {
             // Only the first user folder under DATA is imported, and its name is used as the other
             // user's ID.
             copyUser = directories[0];
-            int npt1 = copyUser.LastIndexOf(@"\");
-            copyUser = copyUser.Substring(npt1 + 1);
+            copyUser = Path.GetFileName(copyUser);
 
             DialogResult resultQ = MessageBox.Show(copyUser + "さんの" + " データをインポートしますか？", "確認",
     MessageBoxButtons.YesNo, MessageBoxIcon.Question);
@@ -544,8 +543,7 @@ namespace CalriTix.UserForms {
 
             for (int i = 0; i < sFiles.Length; i++) {
                 string fs = sFiles[i];
-                int npt = fs.LastIndexOf(@"\");
-                fs = fs.Substring(npt + 1);
+                fs = Path.GetFileName(fs);
 
                 int mx_q_id = 0;
                 int mx_p_id = 0;
@@ -554,7 +552,7 @@ namespace CalriTix.UserForms {
                     // renumbering and title changes are made on that copy. The source backup is
                     // left as it is.
                     string tfsPath1 = dirFrom + @"\" + fs + @"\" + copyUser + @"\Repository.sdf";
-                    string copyPath = lpath + @"\KeirinkanHS\" + fs + @"\" + myid + @"\BACK";
+                    string copyPath = lpath + @"\SysavelHS\" + fs + @"\" + myid + @"\BACK";
                     string tfPath = copyPath + @"\RepositoryBK.sdf";
                     if (!Directory.Exists(copyPath)) {
                         Directory.CreateDirectory(copyPath);
@@ -563,7 +561,7 @@ namespace CalriTix.UserForms {
 
                     string tfsPath = "Data Source=" + copyPath + @"\RepositoryBK.sdf;Password=;Persist Security Info=False";
 
-                    string tfPath2 = lpath + @"\KeirinkanHS\" + fs + @"\" + myid;
+                    string tfPath2 = lpath + @"\SysavelHS\" + fs + @"\" + myid;
                     string slocalConnectionString = "Data Source=" + tfPath2 + @"\Repository.sdf;Password=;Persist Security Info=False";
 
                     // The local maximum question and worksheet IDs are read before anything is
@@ -573,7 +571,7 @@ namespace CalriTix.UserForms {
                     mx_p_id = GetMaxPID(slocalConnectionString);
 
                     string upath = Globals.ThisAddIn.UserPath;
-                    string tpath = upath + @"\KeirinkanDB" + @"\" + myid + @"\" + fs + @"\" + fs + @"_問題\MyData\0000";
+                    string tpath = upath + @"\SysavelDB" + @"\" + myid + @"\" + fs + @"\" + fs + @"_問題\MyData\0000";
                     string fpath = targetFolder + @"\DATA\" + copyUser + @"\" + fs + @"\" + fs + @"_問題\MyData\0000";
 
                     // An empty return string means success. Any error stops the whole import, and
@@ -585,7 +583,7 @@ namespace CalriTix.UserForms {
                         Cursor.Current = Cursors.Default;
                         return;
                     }
-                    tpath = upath + @"\KeirinkanDB" + @"\" + myid + @"\" + fs + @"\" + fs + @"_プリント\MyData\0000";
+                    tpath = upath + @"\SysavelDB" + @"\" + myid + @"\" + fs + @"\" + fs + @"_プリント\MyData\0000";
                     fpath = targetFolder + @"\DATA\" + copyUser + @"\" + fs + @"\" + fs + @"_プリント\MyData\0000";
                     ersl = CopyWordPng(fpath, tpath, mx_p_id);
                     if (ersl != "") {
@@ -595,7 +593,7 @@ namespace CalriTix.UserForms {
                         return;
                     }
                     // The my-worksheet folder is copied whole, overwriting files of the same name.
-                    tpath = upath + @"\KeirinkanDB" + @"\" + myid + @"\" + fs + @"\" + fs + @"_マイプリント";
+                    tpath = upath + @"\SysavelDB" + @"\" + myid + @"\" + fs + @"\" + fs + @"_マイプリント";
                     fpath = targetFolder + @"\DATA\" + copyUser + @"\" + fs + @"\" + fs + @"_マイプリント";
                     progressBar2.Visible = true;
                     CopyDirectory(fpath + @"\", tpath + @"\", true);
