@@ -578,7 +578,7 @@ namespace CalriTix.UserForms
             CopyDirectoryEX(strFile2, strFile1, true, aList);
 
             strFile1 = strKyokaFolder + "\\" + strKyoka + "_問題\\MyData";
-            strFile2 = QuestionPath + "\\Mydata";
+            strFile2 = QuestionPath + "\\MyData";
             aList.Clear();
             FileCount = 0;
             CopyDirectoryEX(strFile2, strFile1, true, aList);

@@ -1,0 +1,42 @@
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+using CalriTix;
+using CalriTix.UserForms;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The old version's data taken in from the settings dialog (旧バージョン).</summary>
+    public class OldVersionTests
+    {
+        [Fact]
+        public void ATickedSubjectIsTakenInAndOneTheOldVersionLacksStaysUnticked()
+        {
+            using (var old = new OldInstall())
+            using (var root = new TestRoot("Math"))
+            using (var answer = new Answer(DialogResult.Yes))
+            {
+                TestRoot.Sql(OldInstall.Old + "/Configure.sdf", "UPDATE repositories SET installed = 0 WHERE code NOT IN ('Math', 'Biology')");
+                old.Subject("Math");
+                old.Subject("Biology");
+                Form_Settings form = AddIn.Open(root);
+                AddIn.Field<TabControl>(form, "tabControl1").SelectedIndex = 4;
+                AddIn.Click(form, "buttonOldVer");
+                Assert.True(AddIn.Field<Panel>(form, "panelOldInport").Visible);
+                Assert.True(AddIn.Field<CheckBox>(form, "checkBox_B").Checked);
+                Assert.False(AddIn.Field<CheckBox>(form, "checkBox_P").Checked);
+                Assert.False(AddIn.Field<CheckBox>(form, "checkBox_P").Enabled);
+                AddIn.Field<CheckBox>(form, "checkBox_M").Checked = false;
+
+                AddIn.Click(form, "buttonExec");
+                Assert.Equal(new[] { "旧バージョンのデータをコピーしますか？" + System.Environment.NewLine + "インストール済みの問題数により10～30分以上かかる場合があります。", "旧バージョンデータを取り込みました！" }, answer.Texts);
+                Assert.Contains("InstallKyoka＝Math|Biology", File.ReadAllText(Path.Combine(root.Sys, "settings.txt"), Encoding.GetEncoding("Shift_JIS")));
+                Assert.Equal("自作", TestRoot.Sql(root.Db("Biology/u01/Repository.sdf"), "SELECT title FROM questions WHERE id = 200001"));
+                Assert.Equal("自作", TestRoot.Sql(root.Db("Biology/Current/Repository.sdf"), "SELECT title FROM questions WHERE id = 200001"));
+                Assert.True(File.Exists(Path.Combine(root.Out, "SysavelDB/u01/Biology/Biology_問題/MyData/0000/200001.docx")));
+                form.Dispose();
+            }
+        }
+    }
+}
