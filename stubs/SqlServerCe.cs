@@ -50,17 +50,20 @@ namespace System.Data.SqlServerCe
 
         public SqlCeTransaction BeginTransaction()
         {
-            return new SqlCeTransaction(SqlCeException.Wrap(() => Inner.BeginTransaction()));
+            return new SqlCeTransaction();
         }
     }
 
+    /// <summary>
+    /// SQL CE runs a command that is not given the transaction outside it, and this stand-in's commands
+    /// take none: so a transaction holds no work (and no lock that would stop another connection's
+    /// writes), and Commit and Rollback have nothing to commit or undo.
+    /// </summary>
     public sealed class SqlCeTransaction : IDisposable
     {
-        private readonly SqliteTransaction inner;
-        internal SqlCeTransaction(SqliteTransaction inner) { this.inner = inner; }
-        public void Commit() { SqlCeException.Wrap(() => { inner.Commit(); return 0; }); }
-        public void Rollback() { SqlCeException.Wrap(() => { inner.Rollback(); return 0; }); }
-        public void Dispose() { inner.Dispose(); }
+        public void Commit() { }
+        public void Rollback() { }
+        public void Dispose() { }
     }
 
     public sealed class SqlCeParameter
