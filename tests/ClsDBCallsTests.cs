@@ -44,6 +44,7 @@ namespace Tests
                 ClsDB.SetPathName("Math", "question", root.Root + "\\q");
                 Assert.Equal("{root}\\q", TestRoot.Sql(root.Db("Configure.sdf"), "SELECT question_path FROM repositories WHERE code = 'Math'"));
                 Assert.Equal(root.Out + "\\SysavelDB\\u01\\Math\\Math_問題\\MyData", ClsDB.GetPathName("Math", "question", true));
+                Assert.Equal("", ClsDB.DbMargeCurennt());
                 Assert.Empty(answer.Texts);
 
                 // No registry key: the error is shown and nothing returned.
@@ -113,6 +114,10 @@ namespace Tests
                 Assert.Equal("期末.docx", ClsDB.IsPrintTitleDuplicat("Math", "期末"));
                 Assert.Null(ClsDB.IsPrintTitleDuplicat("Math", "中間"));
                 Assert.True(ClsDB.IsQuestionUsedInPrints("Math", "100", 1));
+                Assert.NotNull(ClsDB.GetPrintDataSetGrid("Math", "200001", 1));
+                Assert.NotNull(ClsDB.GetPrintDataSetGrid("Math", "ment", 1));   // N'…' literals and SUBSTRING
+                Assert.NotNull(ClsDB.GetPrintDataSetTag("Math", "C1"));
+                Assert.NotNull(ClsDB.GetPrintDataSetArengGrid("Math", "200001"));
                 Assert.Equal(0, ClsDB.UpdatePrintDirectoryCode("Math", "D2", "200001"));
                 Assert.Equal("D2", TestRoot.Sql(Current(root), "SELECT directory_code FROM prints WHERE id = 200001"));
                 Assert.Equal(-1, ClsDB.UpdatePrintDirectoryCode("Math", "", "200001"));
@@ -138,6 +143,10 @@ namespace Tests
                 Assert.Equal(0, ClsDB.UppdateGridTbl("Math", "200001", 1));
                 Assert.Equal("中学", TestRoot.Sql(Current(root), "SELECT K1002 FROM GridTbl WHERE id = 200001"));
                 Assert.Equal(1, ClsDB.GetDataSetGrid("Math", "200001", 1).Rows.Count);
+                Assert.Equal(0, ClsDB.AddGridTbl("Math"));
+                Assert.Equal("高校", TestRoot.Sql(root.Db("Math/Repository.sdf"), "SELECT K1002 FROM GridTbl WHERE id = 200001"));
+                ClsDB.KoshinbiUpdate("Math", "200001");
+                Assert.NotNull(TestRoot.Sql(root.Db("Math/Repository.sdf"), "SELECT modified FROM GridTbl WHERE id = 200001"));
                 Assert.Empty(answer.Texts);
             }
         }
@@ -160,6 +169,19 @@ namespace Tests
                 Assert.Null(ClsDB.ExcelQuestionExist("Math", fields));
                 Assert.Equal(0, ClsDB.ExcelQuestionSave("Math", "1800001", fields));
                 Assert.Equal("二次関数", TestRoot.Sql(root.Db("Math/Repository.sdf"), "SELECT title FROM questions WHERE id = 1800001"));
+
+                // Properties: the code's value through PropertyConv of Configure.sdf.
+                TestRoot.Sql(root.Db("Configure.sdf"), "INSERT INTO PropertyConv VALUES (1, '教科・科目', 'M', '数学', 'M')");
+                fields[0] = "M";
+                Assert.Equal(0, ClsDB.ExcelPropertySave("Math", "1800001", fields));
+                Assert.Equal("数学", TestRoot.Sql(root.Db("Math/Repository.sdf"), "SELECT value FROM property_values WHERE question_id = 1800001 AND type_id = 1001"));
+
+                // A print, with its template and name looked up by title.
+                TestRoot.Sql(Current(root), "INSERT INTO templates (id, title, path, sort) VALUES (1001, 'B5', '', 1)");
+                string[] print = { "", "期末テスト", "", "B5", "指定なし", "", "", "", "", "" };
+                Assert.Null(ClsDB.ExcelPrintExist("Math", print));
+                Assert.Equal(0, ClsDB.ExcelPrintSave("Math", "1800001", print));
+                Assert.Equal(1001, TestRoot.Sql(root.Db("Math/Repository.sdf"), "SELECT template_id FROM prints WHERE id = 1800001"));
                 Assert.Empty(answer.Texts);
             }
         }
