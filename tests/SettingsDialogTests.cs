@@ -54,6 +54,13 @@ namespace Tests
                     var grid1 = AddIn.Field<DataGridView>(form, "dataGridView1");
                     Assert.Equal(1, grid1.RowCount);
                     Assert.Equal("数学用", grid1.Rows[0].Cells[1].Value);
+
+                    // The lists now save into the chosen subject's databases.
+                    grid1.Rows[0].Cells[1].Value = "数学用2";
+                    AddIn.Click(form, "button_OK1");
+                    Assert.Equal("数学用2", TestRoot.Sql(root.Db("Math/Current/Repository.sdf"), "SELECT title FROM templates"));
+                    Assert.Equal("数学用2", TestRoot.Sql(root.Db("Math/u01/Repository.sdf"), "SELECT title FROM templates"));
+                    Assert.Null(TestRoot.Sql(root.Db("Biology/Current/Repository.sdf"), "SELECT title FROM templates"));
                 }
             }
         }

@@ -259,6 +259,9 @@ namespace CalriTix.UserForms
 
                 // 今回の選択教科
                 strKyokaID = strID;
+                // グリッドの保存先も選んだ教科のDBにする
+                strConnMy = "Data Source=" + Globals.ThisAddIn.LocalPath + "\\SysavelHS\\" + strID + "\\" + Globals.ThisAddIn.UserID + "\\Repository.sdf;Password=;Persist Security Info=False";
+                strConnCr = "Data Source=" + Globals.ThisAddIn.LocalPath + "\\SysavelHS\\" + strID + "\\Current\\Repository.sdf;Password=;Persist Security Info=False";
 
                 // 掲載テンプレートグリッドを更新する。
                 SetTemplateGrid(strID);
