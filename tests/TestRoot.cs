@@ -102,7 +102,7 @@ namespace Tests
 
         private void Close()
         {
-            foreach (Form f in new List<Form>(Application.OpenForms.Cast()))
+            foreach (Form f in new List<Form>(System.Linq.Enumerable.Cast<Form>(Application.OpenForms)))
             {
                 if (f.GetType().Name != "MessageBoxForm") continue;
                 FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -114,14 +114,6 @@ namespace Tests
         public string All { get { return string.Join("\n", Texts); } }
 
         public void Dispose() { timer.Dispose(); }
-    }
-
-    static class FormsExtensions
-    {
-        public static IEnumerable<Form> Cast(this FormCollection forms)
-        {
-            foreach (Form f in forms) yield return f;
-        }
     }
 }
 
