@@ -28,10 +28,13 @@ namespace Tests
                 Assert.False(AddIn.Field<CheckBox>(form, "checkBox_P").Checked);
                 Assert.False(AddIn.Field<CheckBox>(form, "checkBox_P").Enabled);
                 AddIn.Field<CheckBox>(form, "checkBox_M").Checked = false;
+                AddIn.Field<CheckBox>(form, "checkBox_B").Checked = false;
+                AddIn.Click(form, "buttonExec");
+                AddIn.Field<CheckBox>(form, "checkBox_B").Checked = true;
 
                 AddIn.Click(form, "buttonExec");
-                Assert.Equal(new[] { "旧バージョンのデータをコピーしますか？" + System.Environment.NewLine + "インストール済みの問題数により10～30分以上かかる場合があります。", "旧バージョンデータを取り込みました！" }, answer.Texts);
-                Assert.Contains("InstallKyoka＝Math|Biology", File.ReadAllText(Path.Combine(root.Sys, "settings.txt"), Encoding.GetEncoding("Shift_JIS")));
+                Assert.Equal(new[] { "教科が選択されていません！", "旧バージョンのデータをコピーしますか？" + System.Environment.NewLine + "インストール済みの問題数により10～30分以上かかる場合があります。", "旧バージョンデータを取り込みました！" }, answer.Texts);
+                Assert.Contains("InstallKyoka＝Math|Biology" + System.Environment.NewLine, File.ReadAllText(Path.Combine(root.Sys, "settings.txt"), Encoding.GetEncoding("Shift_JIS")));
                 Assert.Equal("自作", TestRoot.Sql(root.Db("Biology/u01/Repository.sdf"), "SELECT title FROM questions WHERE id = 200001"));
                 Assert.Equal("自作", TestRoot.Sql(root.Db("Biology/Current/Repository.sdf"), "SELECT title FROM questions WHERE id = 200001"));
                 Assert.True(File.Exists(Path.Combine(root.Out, "SysavelDB/u01/Biology/Biology_問題/MyData/0000/200001.docx")));

@@ -576,9 +576,7 @@ namespace CalriTix.UserForms
                 nodata = true;
             }
 
-            // Installed subjects are appended to KyokaList on every click without clearing it, so
-            // repeated runs add the same entries again before they are joined back into
-            // InstallKyoka.
+            KyokaList.Clear();
             string[] str = Globals.ThisAddIn.InstallKyoka.Split('|');
             for (int i = 0; i < str.Length; i++)
             {
