@@ -118,6 +118,28 @@ namespace Tests
         }
 
         [Fact]
+        public void FirstStartShowsTheDefaultFoldersAndMyDataFollowsTheUserName()
+        {
+            using (new OldInstall())
+            using (new Answer())
+            using (var form = Start())
+            {
+                string sys = WindowsFormsApplication1.MyClass.ClsDB.GetSysavelRoot() + "\\SysavelHS\\";
+                Assert.Equal(sys + "提供データ", Get<TextBox>(form, "textBoxData").Text);
+                Assert.Equal(sys + "デフォルト", Get<TextBox>(form, "textBoxMyPrint").Text);
+                MethodInfo leave = typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance);
+                Get<TextBox>(form, "textBoxUserName").Text = "山田";
+                leave.Invoke(Get<TextBox>(form, "textBoxUserName"), new object[] { EventArgs.Empty });
+                Assert.Equal(sys + "山田", Get<TextBox>(form, "textBoxMyPrint").Text);
+
+                // A folder the user picked is left alone.
+                Get<TextBox>(form, "textBoxMyPrint").Text = "/tmp/picked";
+                leave.Invoke(Get<TextBox>(form, "textBoxUserName"), new object[] { EventArgs.Empty });
+                Assert.Equal("/tmp/picked", Get<TextBox>(form, "textBoxMyPrint").Text);
+            }
+        }
+
+        [Fact]
         public void EmptyUserIdAndMissingOldVersionAreRefused()
         {
             using (var old = new OldInstall())

@@ -305,6 +305,8 @@ namespace WindowsFormsApplication1
                 // replaces the デフォルト folder name with the entered user name.
                 test1 = strSystem + "\\SysavelHS\\デフォルト";
                 test2 = strSystem + "\\SysavelHS\\提供データ";
+                textBoxMyPrint.Text = test1;
+                textBoxData.Text = test2;
                 SetEnv = new ClsDB.DbSettings();
                 SetEnv.UserID = "";
                 SetEnv.UserName = "";
