@@ -117,7 +117,7 @@ namespace Tests
                 Assert.NotNull(ClsDB.GetPrintDataSetGrid("Math", "200001", 1));
                 Assert.NotNull(ClsDB.GetPrintDataSetGrid("Math", "ment", 1));   // N'…' literals and SUBSTRING
                 Assert.NotNull(ClsDB.GetPrintDataSetTag("Math", "C1"));
-                Assert.NotNull(ClsDB.GetPrintDataSetArengGrid("Math", "200001"));
+                Assert.Equal(2, ClsDB.GetPrintDataSetArengGrid("Math", "200001").Rows.Count);
                 Assert.Equal(0, ClsDB.UpdatePrintDirectoryCode("Math", "D2", "200001"));
                 Assert.Equal("D2", TestRoot.Sql(Current(root), "SELECT directory_code FROM prints WHERE id = 200001"));
                 Assert.Equal(-1, ClsDB.UpdatePrintDirectoryCode("Math", "", "200001"));
@@ -139,6 +139,8 @@ namespace Tests
                 Assert.Equal(0, ClsDB.MakeGridTbl("Math"));
                 Assert.True(ClsDB.IsKomokuExistGridtbl("Math", "K1022"));
                 Assert.Equal("高校", TestRoot.Sql(Current(root), "SELECT K1002 FROM GridTbl WHERE id = 200001"));
+                Assert.Equal("", ClsDB.DbMargeCurennt());
+                Assert.Equal("高校", TestRoot.Sql(root.Db("Math/u01/Repository.sdf"), "SELECT K1002 FROM GridTbl WHERE id = 200001"));
                 TestRoot.Sql(Current(root), "UPDATE property_values SET value = '中学' WHERE type_id = 1002");
                 Assert.Equal(0, ClsDB.UppdateGridTbl("Math", "200001", 1));
                 Assert.Equal("中学", TestRoot.Sql(Current(root), "SELECT K1002 FROM GridTbl WHERE id = 200001"));

@@ -31,7 +31,6 @@ namespace Tests
             foreach (string d in new[] { "names", "templates", s + "_問題/MyData/0000", s + "_問題/0001", s + "_プリント/MyData/0000", s + "_マイプリント" })
                 Directory.CreateDirectory(dir + "/" + d);
             File.Copy(Path.Combine(TestRoot.Data, "Repository.sdf"), dir + "/Repository.sdf");
-            TestRoot.Sql(dir + "/Repository.sdf", "CREATE TABLE GridTbl (id int NOT NULL, title nvarchar(100), category_code nvarchar(100), my_flg nvarchar(50), filename nvarchar(200), created datetime, modified datetime)");
             TestRoot.Sql(dir + "/Repository.sdf", "INSERT INTO questions VALUES (100, '提供', 'K1', '収録データ', '2014-04-01', '2014-04-01', '100-1.docx', NULL), (200001, '自作', 'K1', 'マイデータ', '2014-04-01', '2014-04-01', '200001.docx', NULL)");
             File.WriteAllText(dir + "/" + s + "_問題/0001/100-1.docx", "q");
             File.WriteAllText(dir + "/" + s + "_問題/MyData/0000/200001.docx", "my");

@@ -4,7 +4,6 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using CalriTix;
-using CalriTix.MyClass;
 using Mono.Data.Sqlite;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -55,10 +54,6 @@ namespace Tests
                     Directory.CreateDirectory(Path.Combine(Sys, dir, "names"));
                     File.Copy(Path.Combine(Data, "Repository.sdf"), Path.Combine(Sys, dir, "Repository.sdf"), true);
                 }
-                // GridTbl is made by the add-in's own MakeGridTbl in Current, then copied beside it.
-                ClsDB.MakeGridTbl(s);
-                File.Copy(Db(s + "/Current/Repository.sdf"), Db(s + "/Repository.sdf"), true);
-                File.Copy(Db(s + "/Current/Repository.sdf"), Db(s + "/" + User + "/Repository.sdf"), true);
             }
         }
 
