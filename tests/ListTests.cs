@@ -125,6 +125,7 @@ namespace Tests
                 word.ActiveDocument.Save();
                 string name = Path.GetFileName(temp);
                 Assert.True(File.Exists(root.Db("Math/templates/" + name)));
+                Assert.True(File.Exists(root.Db("Math/u01/templates/" + name)));
                 Assert.Equal(Path.GetFileNameWithoutExtension(name), AddIn.Field<DataGridView>(form, "dataGridView1").Rows[0].Cells[1].Value);
 
                 // Editing a name: Word's save is copied back over the chosen file.
@@ -137,8 +138,10 @@ namespace Tests
                 var edited = word.ActiveDocument;
                 Assert.Equal(root.Db("Math/names/名前.docx").Replace('/', '\\'), Globals.ThisAddIn.OldWordName.Replace('/', '\\'));
                 File.WriteAllText(root.Db("Math/names/名前.docx"), "old");
+                File.Delete(root.Db("Math/names/名前-0.png"));
                 edited.Save();
                 Assert.Equal("名前.docx", File.ReadAllText(root.Db("Math/names/名前.docx")));
+                Assert.True(File.Exists(root.Db("Math/names/名前-0.png")));
 
                 // A new name after that edit is a new document, not the edited one.
                 AddIn.Click(form, "button1");
@@ -146,6 +149,8 @@ namespace Tests
                 Assert.Equal("名前.docx", File.ReadAllText(root.Db("Math/names/名前.docx")));
                 string newName = Path.GetFileNameWithoutExtension(word.ActiveDocument.FullName);
                 Assert.True(File.Exists(root.Db("Math/names/" + newName + "-0.png")));
+                Assert.True(File.Exists(root.Db("Math/u01/names/" + newName + ".docx")));
+                Assert.True(File.Exists(root.Db("Math/u01/names/" + newName + "-0.png")));
                 Assert.Equal(newName, names.Rows[names.RowCount - 1].Cells[1].Value);
                 form.Dispose();
             }

@@ -80,15 +80,25 @@ namespace CalriTix
             Doc.SaveAs2(ref fileName, Word.WdSaveFormat.wdFormatDocumentDefault);
             Saving = false;
 
+            string strTitle = Path.GetFileNameWithoutExtension(strFile);
+            string strSub = strTitle.StartsWith("書式") ? "\\templates" : "\\names";
             if (OldWordName != null)
             {
                 File.Copy(strFile, OldWordName, true);
+                // 名前欄はプレビュー画像も作り直す
+                if (strSub == "\\names")
+                {
+                    int n = OldWordName.LastIndexOf('\\');
+                    ClsWord.CreatePreview(OldWordName, OldWordName.Remove(n), Path.GetFileNameWithoutExtension(OldWordName.Substring(n + 1)));
+                }
                 return;
             }
-            string strTitle = Path.GetFileNameWithoutExtension(strFile);
-            string strFolder = ClsDB.GetSysavelRoot() + "\\SysavelHS\\" + CurrentKyokaID + (strTitle.StartsWith("書式") ? "\\templates" : "\\names");
+            // 追加と同じく共通とマイフォルダの両方へコピーする
+            string strFolder = ClsDB.GetSysavelRoot() + "\\SysavelHS\\" + CurrentKyokaID + strSub;
+            string strFolder2 = ClsDB.GetSysavelRoot() + "\\SysavelHS\\" + CurrentKyokaID + "\\" + UserID + strSub;
             string strDest = strFolder + "\\" + Path.GetFileName(strFile);
             File.Copy(strFile, strDest, true);
+            File.Copy(strFile, strFolder2 + "\\" + Path.GetFileName(strFile), true);
             if (strTitle.StartsWith("書式"))
             {
                 formSettings.SetGridView1(strTitle, strDest);
@@ -96,6 +106,7 @@ namespace CalriTix
             else
             {
                 ClsWord.CreatePreview(strDest, strFolder, strTitle);
+                File.Copy(strFolder + "\\" + strTitle + "-0.png", strFolder2 + "\\" + strTitle + "-0.png", true);
                 formSettings.SetGridView2(strTitle, strDest);
             }
             // 以後の保存はこのファイルの編集
