@@ -86,7 +86,7 @@ namespace CalriTix
             {
                 File.Copy(strFile, OldWordName, true);
                 // 名前欄はプレビュー画像も作り直す
-                if (strSub == "\\names")
+                if (!strTitle.StartsWith("書式"))
                 {
                     int n = OldWordName.LastIndexOf('\\');
                     ClsWord.CreatePreview(OldWordName, OldWordName.Remove(n), Path.GetFileNameWithoutExtension(OldWordName.Substring(n + 1)));
