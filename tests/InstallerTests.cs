@@ -74,8 +74,9 @@ namespace Tests
             using (var old = new OldInstall())
             using (var answer = new Answer())
             {
-                // Math is not installed; of the others only Biology has its Repository.sdf.
+                // Math is not installed; of the others only Biology has its Repository.sdf. A seventh subject has no slot.
                 TestRoot.Sql(OldInstall.Old + "/Configure.sdf", "UPDATE repositories SET installed = 0 WHERE code = 'Math'");
+                TestRoot.Sql(OldInstall.Old + "/Configure.sdf", "INSERT INTO repositories (code, title, installed) VALUES ('Geology', '高校地質', 1)");
                 old.Subject("Biology");
                 string net = old.Work + "/net", output = old.Work + "/out";
                 using (var form = Start())
@@ -135,6 +136,25 @@ namespace Tests
                 Get<TextBox>(form, "textBoxMyPrint").Text = "/tmp/picked";
                 leave.Invoke(Get<TextBox>(form, "textBoxUserName"), new object[] { EventArgs.Empty });
                 Assert.Equal("/tmp/picked", Get<TextBox>(form, "textBoxMyPrint").Text);
+            }
+        }
+
+        [Fact]
+        public void AMissingOldQuestionFolderStopsTheMigrationWithAMessage()
+        {
+            using (var old = new OldInstall())
+            using (var answer = new Answer())
+            {
+                old.Subject("Biology");
+                Directory.Delete(OldInstall.Old + "/Biology/Biology_問題", true);
+                using (var form = Start())
+                {
+                    Fill(form, "u01", old.Work + "/net", old.Work + "/out");
+                    Get<Button>(form, "buttonAddin").PerformClick();
+                    Assert.Contains("Biology_問題", answer.All);
+                    Assert.True(Get<Button>(form, "buttonAddin").Enabled);
+                }
+                Assert.False(File.Exists(OldInstall.New + "/SysavelHS/settings.txt"));
             }
         }
 

@@ -559,8 +559,12 @@ namespace WindowsFormsApplication1
                     if (System.IO.File.Exists(tstfolderPath) == false)
                     {
                         // This clears the subject's own slot, so a subject whose Repository.sdf is
-                        // missing is not moved.
-                        arrayn[Array.IndexOf(arrays, strkyoka)] = 0;
+                        // missing is not moved. A code outside arrays has no slot to clear.
+                        int intSlot = Array.IndexOf(arrays, strkyoka);
+                        if (intSlot >= 0)
+                        {
+                            arrayn[intSlot] = 0;
+                        }
                         string strForErrMessage;
                         strForErrMessage = ClsDB.SetKyokaUnInstalled2(strkyoka);
                     }
@@ -617,8 +621,8 @@ namespace WindowsFormsApplication1
                         All_Folder_cnt = Directory.GetDirectories(sourceDirName, "*", SearchOption.AllDirectories).Count();
                         strMess = arraym[i] + "提供問題フォルダ";
                         Folder_cnt = 0;
-                        // This throws if the old question path does not exist, and the exception
-                        // is not caught by the SqlCeException handler.
+                        // This throws if the old question path does not exist; the handler below
+                        // shows the message and stops the migration.
                         CopyDirectoryEX(sourceDirName, destDirName, true, alExFolder);
 
                         //新システムフォルダへのコピー
@@ -751,7 +755,7 @@ namespace WindowsFormsApplication1
                 buttonEnd.Text = "終　了";
                 this.Refresh();
             }
-            catch (SqlCeException err)
+            catch (Exception err)
             {
                 MessageBox.Show(err.Message);
             }
@@ -800,12 +804,17 @@ namespace WindowsFormsApplication1
             try
             {
                 Process process = System.Diagnostics.Process.Start(strSetUp);
-                // This blocks the UI thread until setup exits. The setup's exit code is not
-                // checked, so any run that starts counts as success.
+                // This blocks the UI thread until setup exits. A setup that fails or is cancelled
+                // exits with a code other than 0, and that counts as a failure.
                 process.WaitForExit();
+                int intExitCode = process.ExitCode;
                 toolStripProgressBar1.Value = 0;
                 process.Close();
                 process.Dispose();
+                if (intExitCode != 0)
+                {
+                    throw new Exception();
+                }
                 IsAddinOK = true;
                 toolStripStatusLabel1.Text = "";
                 toolStripProgressBar1.Value = 0;
@@ -835,11 +844,11 @@ namespace WindowsFormsApplication1
                     //リードオンリーが設定されている場合はその属性を解除
                     LogWrite("リードオンリー解除");
                     // The new directory takes the source directory's attributes with the ReadOnly
-                    // bit toggled by XOR, not cleared.
+                    // bit cleared.
                     System.IO.File.SetAttributes(
                         stDestPath,
-                        System.IO.File.GetAttributes(stSourcePath) ^
-                        System.IO.FileAttributes.ReadOnly);
+                        System.IO.File.GetAttributes(stSourcePath) &
+                        ~System.IO.FileAttributes.ReadOnly);
 
                     //「上書きする」で処理
                     bOverwrite = true;
@@ -884,6 +893,7 @@ namespace WindowsFormsApplication1
                         if (blnMoji == true)
                         {
                             LogWrite(str + " のコピーに失敗しました。");
+                            continue;
                         }
                         //リードオンリーが設定されている場合はその属性を解除
                         System.IO.FileAttributes attr = System.IO.File.GetAttributes(str);
@@ -891,9 +901,7 @@ namespace WindowsFormsApplication1
                         // The destination is found by text replacement of the source root. This
                         // assumes that the root text appears in the path only as its prefix.
                         strSakiFilePath = str.Replace(stSourcePath, stDestPath);
-                        // This runs even when the copy failed. If the destination file is then
-                        // missing, SetAttributes throws, and the outer catch abandons the rest of
-                        // this directory.
+                        // A file whose copy failed was skipped above, so the destination exists.
                         System.IO.File.SetAttributes(strSakiFilePath, attr & ~System.IO.FileAttributes.ReadOnly);
                     }
                 }
@@ -935,8 +943,8 @@ namespace WindowsFormsApplication1
                     //リードオンリーが設定されている場合はその属性を解除
                     System.IO.File.SetAttributes(
                         stDestPath,
-                        System.IO.File.GetAttributes(stSourcePath) ^
-                        System.IO.FileAttributes.ReadOnly);
+                        System.IO.File.GetAttributes(stSourcePath) &
+                        ~System.IO.FileAttributes.ReadOnly);
 
                     //「上書きする」で処理
                     bOverwrite = true;
@@ -983,6 +991,7 @@ namespace WindowsFormsApplication1
                             if (IsMoji == true)
                             {
                                 LogWrite(str + " のコピーに失敗しました。");
+                                continue;
                             }
                             //リードオンリーが設定されている場合はその属性を解除
                             System.IO.FileAttributes attr = System.IO.File.GetAttributes(str);
@@ -1077,8 +1086,9 @@ namespace WindowsFormsApplication1
         private void LogWrite(string strLine)
         {
             string filePath;
-            // The log goes to the new system root computed in FormInstall_Load. Any write failure
-            // here throws into the caller.
+            // The log goes to the new system root computed in FormInstall_Load, made here if a
+            // first install has not made it yet. Any write failure here throws into the caller.
+            System.IO.Directory.CreateDirectory(SysRoot);
             filePath = SysRoot + "\\InstallLOg.txt";
             System.IO.StreamWriter writer = new System.IO.StreamWriter(filePath, true,
                                                 System.Text.Encoding.GetEncoding("shift_jis"));
