@@ -991,6 +991,7 @@ namespace WindowsFormsApplication1
                             if (IsMoji == true)
                             {
                                 LogWrite(str + " のコピーに失敗しました。");
+                                MessageBox.Show(str + " のコピーに失敗しました。");
                                 continue;
                             }
                             //リードオンリーが設定されている場合はその属性を解除

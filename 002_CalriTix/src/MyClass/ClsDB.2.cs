@@ -270,13 +270,14 @@ namespace CalriTix.MyClass
                     //コマンドを実行して最大のCodeを取得
                     object maxId = cm.ExecuteScalar();
 
-                    // Both branches fall back to 200001 when the range is empty.
+                    // An empty range starts at 10001 for myFlag 1, as GetPrintID does, and at 200001
+                    // otherwise.
                     if (maxId == System.DBNull.Value)
                     {
                         // IDが取得できない 
                         if (myFlag == 1)
                         {
-                            printID = "200001";
+                            printID = "10001";
                         }
                         else
                         {
@@ -787,9 +788,9 @@ namespace CalriTix.MyClass
             else
             {
                 // For non-math subjects the booklet name is column 4 with its first five
-                // characters removed. Substring throws if the cell is shorter than five
-                // characters. The result "Se4" is stored as "Se4H".
-                strValue = fields[4].Substring(5);
+                // characters removed; a shorter cell gives "". The result "Se4" is stored as
+                // "Se4H".
+                strValue = fields[4].Length > 5 ? fields[4].Substring(5) : "";
                 if (strValue == "Se4")
                 {
                     strValue = "Se4H";

@@ -465,7 +465,8 @@ namespace CalriTix.MyClass
                     }
                 }
 
-                sqlCreate += ")";
+                // With no property types the fixed columns' last ", " is dropped here.
+                sqlCreate = sqlCreate.TrimEnd(',', ' ') + ")";
 
 
                 /////////////////////////////////////////////////////////////

@@ -405,13 +405,8 @@ namespace CalriTix.MyClass
                 }
             }
 
-            // Any GridTbl row with id below 10100 makes this return true for every komokuMei. The
-            // column names are compared only when the filter yields no rows.
-            if (StrDt != null && StrDt.Rows.Count > 0)
-            {
-                return true;
-            }
-            if (StrDt != null && StrDt.Rows.Count == 0)
+            // The column names are compared whatever rows the filter yields.
+            if (StrDt != null)
             {
                 foreach (DataColumn dc in StrDt.Columns)
                 {

@@ -1028,8 +1028,9 @@ namespace CalriTix.MyClass
                         adapter.Update(ds, "Text");
                         dtbl2.AcceptChanges();
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        System.Windows.Forms.MessageBox.Show(ex.Message);
                     }
                 }
                 catch (SqlCeException ex)
@@ -1084,8 +1085,9 @@ namespace CalriTix.MyClass
                         adapter.Update(ds, "Text");
                         dtbl2.AcceptChanges();
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        System.Windows.Forms.MessageBox.Show(ex.Message);
                     }
                 }
                 catch (SqlCeException ex)
@@ -1140,8 +1142,9 @@ namespace CalriTix.MyClass
                         adapter.Update(ds, "Text");
                         dtbl2.AcceptChanges();
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        System.Windows.Forms.MessageBox.Show(ex.Message);
                     }
                 }
                 catch (SqlCeException ex)

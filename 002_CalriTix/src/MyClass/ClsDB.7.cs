@@ -60,12 +60,13 @@ namespace CalriTix.MyClass
                         new SqlCeCommandBuilder(adap);
                         adap.Update(ds, "Text");
                         // Rows are accepted only after Update succeeds. If Update throws, the
-                        // error is dropped and nothing is reported to the caller.
+                        // error is shown.
                         dtbl.AcceptChanges();
 
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        MessageBox.Show(ex.Message);
                     }
                 }
                 catch (SqlCeException err)
@@ -124,8 +125,9 @@ namespace CalriTix.MyClass
                         dtbl.AcceptChanges();
 
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        MessageBox.Show(ex.Message);
                     }
                 }
                 catch (SqlCeException err)
@@ -276,15 +278,15 @@ namespace CalriTix.MyClass
                 strFilePath = strRoot + "\\SysavelHS\\" + sKyokaDir + "\\" + sYourID + strDir + strFileName2 + "-0.png";
                 strFilePathBk = strRoot + "\\SysavelHS\\" + sKyokaDir + strDir + strFileName2 + "-0.png";
 
-                // Only names have a preview copied. Any failure in either copy is swallowed, so a
-                // missing source file leaves the import silently incomplete.
+                // Only names have a preview copied. A failure in either copy is shown.
                 if (kubun == "names")
                 {
                     File.Copy(strFilePath, strFilePathBk, true);        //離陸用保存
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
         }
 

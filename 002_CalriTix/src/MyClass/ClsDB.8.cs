@@ -87,9 +87,6 @@ namespace CalriTix.MyClass
                     ada = new SqlCeDataAdapter(strsql, cnn);
                     SqlCeCommandBuilder builder = new SqlCeCommandBuilder(ada);
 
-                    // Filling the same table name again adds rows to the table already holding the
-                    // question rows. Without a primary key they are appended, so dti here holds
-                    // both result sets.
                     ada.Fill(ds, "Text");
                     dti = ds.Tables["Text"];
 
@@ -111,8 +108,9 @@ namespace CalriTix.MyClass
                     ada = new SqlCeDataAdapter(strsql, cnn);
                     builder = new SqlCeCommandBuilder(ada);
 
-                    ada.Fill(ds, "Text");
-                    dti = ds.Tables["Text"];
+                    // A table of its own, so the question rows above are not checked again.
+                    ada.Fill(ds, "Text2");
+                    dti = ds.Tables["Text2"];
 
                     iCount = dti.Rows.Count;
                     for (int i = 0; i < iCount; i++)
@@ -524,10 +522,10 @@ namespace CalriTix.MyClass
                 {
                     Directory.CreateDirectory(stDestPath);
                     // When the destination folder is new, the destination attributes are taken
-                    // from the source folder with the ReadOnly bit flipped by XOR. Setting
+                    // from the source folder with the ReadOnly bit cleared. Setting
                     // bOverwrite then makes sure the files of a freshly created folder are always
                     // copied.
-                    File.SetAttributes(stDestPath, File.GetAttributes(stSourcePath) ^ FileAttributes.ReadOnly);
+                    File.SetAttributes(stDestPath, File.GetAttributes(stSourcePath) & ~FileAttributes.ReadOnly);
                     bOverwrite = true;
                 }
                 if (bOverwrite)
@@ -563,6 +561,13 @@ namespace CalriTix.MyClass
                                 }
                                 j++;
                             } while (j <= 5 && isError != false);
+                            // A file that failed every attempt is shown and has no copy to set
+                            // attributes on.
+                            if (isError)
+                            {
+                                MessageBox.Show(stFromFilePath + " のコピーに失敗しました。");
+                                continue;
+                            }
 
                             // Attributes are read from the source after the copy loop, and
                             // ReadOnly is cleared on the copy so later runs can overwrite it.
@@ -666,14 +671,15 @@ namespace CalriTix.MyClass
             string fileName = strRoot + "\\SysavelHS\\\\"+"ErrorLog.txt";
 
             //ストリームに書き込み
-            System.IO.StreamWriter sw = new System.IO.StreamWriter(
-                 fileName, addsw, System.Text.Encoding.GetEncoding("shift_jis"));
+            using (System.IO.StreamWriter sw = new System.IO.StreamWriter(
+                 fileName, addsw, System.Text.Encoding.GetEncoding("shift_jis")))
+            {
+                //ログを書き込む
+                sw.WriteLine(strLine);
 
-            //ログを書き込む
-            sw.WriteLine(strLine);
-
-            //ストリームを閉じる
-            sw.Close();
+                //ストリームを閉じる
+                sw.Close();
+            }
         }
 
         /// <summary>

@@ -350,9 +350,9 @@ namespace CalriTix.MyClass
             string strRet = "";
 
            // Codes are joined with "|" in table order, e.g. rows MATH and SCIENCE give
-           // "MATH|SCIENCE". One row gives just its code, and no rows give "".
+           // "MATH|SCIENCE". One row gives just its code, and no rows or a failed read give "".
            DataTable dt = GetDataSetTextBooks();
-           int count = dt.Rows.Count;
+           int count = dt == null ? 0 : dt.Rows.Count;
 
            for (int i = 0; i < count ; i++)
            {

@@ -536,16 +536,17 @@ namespace CalriTix.UserForms
                 string strPathName1 = strForder + "\\" + strFileName;
                 string strPathName2 = strForder2 + "\\" + strFileName;
 
-                // Copy failures are ignored, and the row is still added to the grid.
+                // A copy failure is shown, and no row is added to the grid.
                 try
                 {
                     // The copy overwrites any file with the same name already in either folder.
                     System.IO.File.Copy(strNewFile, strPathName1, true);
                     System.IO.File.Copy(strNewFile, strPathName2, true);
                 }
-                // エラーが発生したら、空のCATCHブロックを作成する
-                catch
+                catch (Exception ex)
                 {
+                    System.Windows.Forms.MessageBox.Show(ex.Message);
+                    return;
                 }
 
                 // 新規ファイルのプレビュー画像を出力する
@@ -740,9 +741,9 @@ namespace CalriTix.UserForms
                 // 古いフォルダを削除する
                 if (Err_F == false)
                 {
-                    // The old folder is deleted only if no file or folder failed during the copy
-                    // above, so a partial copy never loses the source.
-                    DeleteDirectory(fromPath);
+                    // Only the copied folder is deleted, and only if no file or folder failed
+                    // during the copy above, so a partial copy never loses the source.
+                    DeleteDirectory(strXmlPath3);
                 }
                 progressBar1.Visible = false;
 
@@ -843,9 +844,7 @@ namespace CalriTix.UserForms
                     }
 
                     progressBar1.Visible = true;
-                    // The flag is reset just before the last folder is copied, so only errors from
-                    // this copy decide whether the old folder is deleted.
-                    Err_F = false;
+                    // Errors from all three copies decide whether the old folder is deleted.
                     CopyDirectory(strForder1 + "\\", strForder2 + "\\", true);
                     if (Err_F==false )
                     {
@@ -1131,8 +1130,8 @@ namespace CalriTix.UserForms
                                     string strFile2 = System.IO.Path.GetFileName(stFileName);
                                     // ハイフンの位置
                                     int iH = strFile2.IndexOf('-');
-                                    // ページ番号だけ取り出し
-                                    string strNo = strFile2.Substring(0, iH);
+                                    // ページ番号だけ取り出し（ハイフンが無ければ空で、コピーしない）
+                                    string strNo = strFile2.Substring(0, Math.Max(iH, 0));
 
                                     // Files whose page number is not accepted by the dictionary
                                     // are skipped without an error. Flag stays false, so the retry

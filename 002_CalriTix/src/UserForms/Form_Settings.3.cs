@@ -52,7 +52,7 @@ namespace CalriTix.UserForms
                 {
                     Directory.CreateDirectory(stDestPath);
                     FileAttributes attr = File.GetAttributes(stSourcePath);
-                    File.SetAttributes(stDestPath, attr ^ FileAttributes.ReadOnly);
+                    File.SetAttributes(stDestPath, attr & ~FileAttributes.ReadOnly);
                     // A destination folder created here is always filled, whatever bOverwrite the
                     // caller passed.
                     bOverwrite = true;
@@ -127,6 +127,8 @@ namespace CalriTix.UserForms
                             {
                                 //指数を超えた場合のログ記録
                                 LogWrite(file + " のコピーに失敗しました。");
+                                MessageBox.Show(file + " のコピーに失敗しました。");
+                                continue;
                             }
 
                             //ファイルの属性を取得
@@ -568,6 +570,9 @@ namespace CalriTix.UserForms
                     Directory.CreateDirectory(work_Folder);
                 }
 
+                string oldKyokaID = Globals.ThisAddIn.CurrentKyokaID;
+                try
+                {
                 //work_db
                 string srcData = work_db + @"\Repository.sdf"; //コピー元
                 string destData = work_Folder + @"\Repository.sdf";       //ｺﾋﾟｰ先
@@ -576,8 +581,6 @@ namespace CalriTix.UserForms
                     File.Copy(srcData, destData, true);
                 }
 
-                try
-                {
                     if (flg1 == true)
                     {
                         // A subject is merged only when it is installed locally and also present
@@ -585,10 +588,9 @@ namespace CalriTix.UserForms
                         if (flg2 == true)
                         {
                             i++;
-                            string oldKyokaID = Globals.ThisAddIn.CurrentKyokaID;
                             // CurrentKyokaID is switched to the subject being merged, because the
                             // merge helpers act on the current subject. The old value is put back
-                            // after a successful merge.
+                            // after the merge, and also when it fails.
                             Globals.ThisAddIn.CurrentKyokaID = KyokaID;
                             string conn = "Data Source=" + work_Folder + @"\Repository.sdf;Password=;Persist Security Info=False";
 
@@ -615,6 +617,7 @@ namespace CalriTix.UserForms
                 {
                     // The first failing subject ends the import. Subjects already merged stay
                     // merged.
+                    Globals.ThisAddIn.CurrentKyokaID = oldKyokaID;
                     MessageBox.Show(err.Message);
                     //エラーのとき
                     MessageBox.Show("インポートエラー！");
@@ -846,7 +849,7 @@ namespace CalriTix.UserForms
             if (myTbl != null)
             {
                 progressBar2.Visible = true;
-                AddInstallMondai2(strConnSrcKyoka, myTbl);
+                AddInstallMondai2(strConnSrcKyoka, myTbl, strKyokaID);
                 progressBar2.Visible = false;                
             }
             
@@ -855,7 +858,7 @@ namespace CalriTix.UserForms
             if (myTbl != null)
             {
                 progressBar2.Visible = true;
-                AddInstallPropaty2(strConnSrcKyoka, myTbl);
+                AddInstallPropaty2(strConnSrcKyoka, myTbl, strKyokaID);
                 progressBar2.Visible = false;
             }
             
@@ -864,7 +867,7 @@ namespace CalriTix.UserForms
             if (myTbl != null)
             {
                 progressBar2.Visible = true;
-                AddInstallGrid2(strConnSrcKyoka, myTbl);
+                AddInstallGrid2(strConnSrcKyoka, myTbl, strKyokaID);
                 progressBar2.Visible = false;
             }
 
@@ -873,7 +876,7 @@ namespace CalriTix.UserForms
             if (myTbl != null)
             {
                 progressBar2.Visible = true;
-                AddInstallPrintList2(strConnSrcKyoka, myTbl);
+                AddInstallPrint2(strConnSrcKyoka, myTbl, strKyokaID);
                 progressBar2.Visible = false;
             }
 
@@ -882,7 +885,7 @@ namespace CalriTix.UserForms
             if (myTbl != null)
             {
                 progressBar2.Visible = true;
-                AddInstallPrintList2(kyokaId, myTbl);
+                AddInstallPrintList2(strConnSrcKyoka, myTbl, strKyokaID);
                 progressBar2.Visible = false;                
             }
 
@@ -906,7 +909,7 @@ namespace CalriTix.UserForms
         }
 
         //マイデータ読み込み
-        private void AddInstallMondai2(string strConn, DataTable dtbl1)
+        private void AddInstallMondai2(string strConn, DataTable dtbl1, string kyokaID)
         {
             DataSet ds = new DataSet("Update");
             SqlCeDataAdapter SqlCeDataA;
@@ -944,8 +947,8 @@ namespace CalriTix.UserForms
                         string MondaiId = dtbl1.Rows[i]["id"].ToString();
                         //　元データベースにないか確認
                         int cnt = CalriTix.MyClass.ClsDB.GetQuestionsCount(
-                                                                    this.strKyokaID, MondaiId);
-                        // A row whose id already exists in the current subject database is
+                                                                    kyokaID, MondaiId);
+                        // A row whose id already exists in the subject kyokaID's database is
                         // skipped, so running the restore again adds no duplicates. The count is
                         // looked up once per source row.
                         if (cnt == 0)
@@ -968,12 +971,11 @@ namespace CalriTix.UserForms
                         //元データベースに更新
                         SqlCeCommandBuilder SqlCB
                             = new SqlCeCommandBuilder(SqlCeDataA);
-                        // Update failures are swallowed. Rows that were not written leave no
-                        // message, and the method returns normally.
+                        // An Update failure is shown, and the method returns normally.
                         SqlCeDataA.Update(ds, "Text");
                         dtbl.AcceptChanges();
                     }
-                    catch { }
+                    catch (Exception ex) { MessageBox.Show(ex.Message); }
                 }
                 catch (SqlCeException Exp)
                 {
@@ -991,7 +993,7 @@ namespace CalriTix.UserForms
         }
 
         //マイデータ読み込み
-        private void AddInstallPropaty2(string strConn, DataTable dtbl1)
+        private void AddInstallPropaty2(string strConn, DataTable dtbl1, string kyokaID)
         {
             DataSet ds = new DataSet("Update");
             SqlCeDataAdapter SqlCeDataA;
@@ -1031,7 +1033,7 @@ namespace CalriTix.UserForms
                         // question can carry several property types.
                         string PropatyId = dtbl1.Rows[i]["type_id"].ToString();
                         //　ベースにないか確認
-                        int cnt = CalriTix.MyClass.ClsDB.GetPropertyCount(this.strKyokaID,
+                        int cnt = CalriTix.MyClass.ClsDB.GetPropertyCount(kyokaID,
                                                         MondaiId, PropatyId);
                         // Only pairs not already present are added.
                         if (cnt == 0)
@@ -1055,7 +1057,7 @@ namespace CalriTix.UserForms
                         SqlCeDataA.Update(ds, "Text");
                         dtbl.AcceptChanges();
                     }
-                    catch { }
+                    catch (Exception ex) { MessageBox.Show(ex.Message); }
                 }
                 catch (SqlCeException Exp)
                 {
@@ -1073,7 +1075,7 @@ namespace CalriTix.UserForms
         }
 
         //マイデータ読み込み
-        private void AddInstallGrid2(string strConn, DataTable dtbl1)
+        private void AddInstallGrid2(string strConn, DataTable dtbl1, string kyokaID)
         {
             DataSet ds = new DataSet("Update");
             SqlCeDataAdapter SqlCeDataA;
@@ -1111,7 +1113,7 @@ namespace CalriTix.UserForms
                         string MondaiId = dtbl1.Rows[i]["id"].ToString();
                         //　ベースにないか確認
                         int cnt = CalriTix.MyClass.ClsDB.GetGridTblCount(
-                                                        this.strKyokaID, MondaiId);
+                                                        kyokaID, MondaiId);
                         // Grid rows are matched on id alone.
                         if (cnt == 0)
                         {
@@ -1134,7 +1136,7 @@ namespace CalriTix.UserForms
                         SqlCeDataA.Update(ds, "Text");
                         dtbl.AcceptChanges();
                     }
-                    catch { }
+                    catch (Exception ex) { MessageBox.Show(ex.Message); }
                 }
                 catch (SqlCeException Exp)
                 {
@@ -1214,7 +1216,7 @@ namespace CalriTix.UserForms
                         SqlCeDataA.Update(ds, "Text");
                         dtbl.AcceptChanges();
                     }
-                    catch { }
+                    catch (Exception ex) { MessageBox.Show(ex.Message); }
                 }
                 catch (SqlCeException Exp)
                 {

@@ -73,7 +73,8 @@ namespace CalriTix.UserForms {
                         sqlDA.Update(ds, "Text");
                         dt.AcceptChanges();
                     }
-                    catch {
+                    catch (Exception ex) {
+                        MessageBox.Show(ex.Message);
                     }
                 }
                 catch (System.Data.SqlServerCe.SqlCeException expt) {
@@ -136,8 +137,8 @@ namespace CalriTix.UserForms {
                         sqlDA.Update(ds, "Text");
                         dt.AcceptChanges();
                     }
-                    catch {
-
+                    catch (Exception ex) {
+                        MessageBox.Show(ex.Message);
                     }
                 }
                 catch (System.Data.SqlServerCe.SqlCeException expt) {
@@ -154,9 +155,9 @@ namespace CalriTix.UserForms {
         /// </summary>
         /// <param name="strConn"></param>
         /// <param name="dtbl1"></param>
-        private void AddInstallPrint2(string strConn, DataTable dtbl1) {
+        private void AddInstallPrint2(string strConn, DataTable dtbl1, string kyokaID) {
             // Worksheet rows are imported one by one. A row is added only when
-            // ClsDB.GetPrintsCount returns zero for its ID in the current subject.
+            // ClsDB.GetPrintsCount returns zero for its ID in the subject kyokaID.
             DataSet ds = new DataSet("Update");
             System.Data.SqlServerCe.SqlCeDataAdapter sqlDA;
 
@@ -183,9 +184,8 @@ namespace CalriTix.UserForms {
                         DataRow dr = dt.NewRow();
                         dr.ItemArray = dtbl1.Rows[i].ItemArray;
                         string p_id = dtbl1.Rows[i]["id"].ToString();
-                        // The check uses strKyokaID, the form's current subject. It does not use
-                        // the subject whose connection string was passed in.
-                        int iPCount = ClsDB.GetPrintsCount(strKyokaID, p_id);
+                        // The check uses kyokaID, the subject whose database strConn is.
+                        int iPCount = ClsDB.GetPrintsCount(kyokaID, p_id);
                         if (iPCount == 0) {
                             dt.Rows.Add(dr);
                             icnt++;
@@ -200,7 +200,8 @@ namespace CalriTix.UserForms {
                         sqlDA.Update(ds, "Text");
                         dt.AcceptChanges();
                     }
-                    catch {
+                    catch (Exception ex) {
+                        MessageBox.Show(ex.Message);
                     }
                 }
                 catch (System.Data.SqlServerCe.SqlCeException expt) {
@@ -216,7 +217,7 @@ namespace CalriTix.UserForms {
         /// Worksheet-to-question link rows are imported. A pair is added only when
         /// ClsDB.GetPrintListCount returns zero for that print_id and question_id.
         /// </summary>
-        private void AddInstallPrintList2(string strConn, DataTable dtbl1) {
+        private void AddInstallPrintList2(string strConn, DataTable dtbl1, string kyokaID) {
             DataSet ds = new DataSet("Update");
             System.Data.SqlServerCe.SqlCeDataAdapter sqlDA;
 
@@ -244,8 +245,8 @@ namespace CalriTix.UserForms {
                         dr.ItemArray = dtbl1.Rows[i].ItemArray;
                         string q_id = dtbl1.Rows[i]["question_id"].ToString();
                         string p_id = dtbl1.Rows[i]["print_id"].ToString();
-                        // The check uses strKyokaID, the form's current subject.
-                        int iPCount = ClsDB.GetPrintListCount(strKyokaID, p_id, q_id);
+                        // The check uses kyokaID, the subject whose database strConn is.
+                        int iPCount = ClsDB.GetPrintListCount(kyokaID, p_id, q_id);
                         if (iPCount == 0) {
                             dt.Rows.Add(dr);
                             icnt++;
@@ -258,7 +259,8 @@ namespace CalriTix.UserForms {
                         sqlDA.Update(ds, "Text");
                         dt.AcceptChanges();
                     }
-                    catch {
+                    catch (Exception ex) {
+                        MessageBox.Show(ex.Message);
                     }
                 }
                 catch (System.Data.SqlServerCe.SqlCeException expt) {
@@ -404,6 +406,7 @@ namespace CalriTix.UserForms {
                         System.IO.File.Delete(fileSrc);
                     }
                     catch {
+                        MessageBox.Show("ファイル名変更エラー");
                     }
                 }
             }
@@ -455,7 +458,8 @@ namespace CalriTix.UserForms {
                         sqlDA.Update(ds, "Text");
                         dt.AcceptChanges();
                     }
-                    catch {
+                    catch (Exception ex) {
+                        MessageBox.Show(ex.Message);
                     }
                 }
                 catch (System.Data.SqlServerCe.SqlCeException expt) {
@@ -569,6 +573,10 @@ namespace CalriTix.UserForms {
                     // offsets, or file names and row IDs would differ.
                     mx_q_id = GetMaxQID(slocalConnectionString);
                     mx_p_id = GetMaxPID(slocalConnectionString);
+                    // Own IDs start at 200000, so a local maximum above it shifts one more: the
+                    // backup's 200000 then moves past the local maximum.
+                    if (mx_q_id > 200000) { mx_q_id++; }
+                    if (mx_p_id > 200000) { mx_p_id++; }
 
                     string upath = Globals.ThisAddIn.UserPath;
                     string tpath = upath + @"\SysavelDB" + @"\" + myid + @"\" + fs + @"\" + fs + @"_問題\MyData\0000";
@@ -606,7 +614,7 @@ namespace CalriTix.UserForms {
                     UpdateQTitle(copyUser, tfsPath, slocalConnectionString);
                     UpdatePTitle(copyUser, tfsPath, slocalConnectionString);
                     UpdateGTitle(copyUser, tfsPath, slocalConnectionString);
-                    DBInport(tfsPath, slocalConnectionString);
+                    DBInport(tfsPath, slocalConnectionString, fs);
 
                     string ftp = targetFolder + @"\DB\" + fs + @"\" + copyUser;
                     // Templates are handled with sw = 1 and name lists with sw = 2.
@@ -641,8 +649,8 @@ namespace CalriTix.UserForms {
 
         /// <summary>
         /// Shifts imported question IDs in the range 200000 to 299999 above the local maximum. For
-        /// example, with a local max of 200150, ichg is 150, so 200000 becomes 200150 and 200010
-        /// becomes 200160.
+        /// example, with a local max of 200150 the caller passes 200151, ichg is 151, so 200000
+        /// becomes 200151 and 200010 becomes 200161.
         /// </summary>
         private void DBIDHenkou(string strConn, int maxid) {
             int ichg = maxid - 200000;
@@ -686,8 +694,8 @@ namespace CalriTix.UserForms {
 
         /// <summary>
         /// Same shift as DBIDHenkou for worksheet IDs. prints is changed through AddidTabele and
-        /// print_list.print_id by the same ichg. For example, a local max of 200030 moves 200005 to
-        /// 200035.
+        /// print_list.print_id by the same ichg. For example, a local max of 200030 (passed as
+        /// 200031) moves 200005 to 200036.
         /// </summary>
         private void DBPrintIDHenkou(string strConn, int maxid) {
             int ichg = maxid - 200000;
@@ -717,35 +725,35 @@ namespace CalriTix.UserForms {
         /// properties, then grids, then worksheets, then worksheet links. A null table from the
         /// backup skips that step.
         /// </summary>
-        private void DBInport(string strConn, string connectString) {
+        private void DBInport(string strConn, string connectString, string kyokaID) {
             DataTable dtM = ClsDB.GetMondaiMydata(strConn);
             if (dtM != null) {
                 progressBar2.Visible = true;
-                AddInstallMondai2(connectString, dtM);
+                AddInstallMondai2(connectString, dtM, kyokaID);
                 progressBar2.Visible = false;
             }
             DataTable dtP = ClsDB.GetPropertyMydata(strConn);
             if (dtP != null) {
                 progressBar2.Visible = true;
-                AddInstallPropaty2(connectString, dtP);
+                AddInstallPropaty2(connectString, dtP, kyokaID);
                 progressBar2.Visible = false;
             }
             DataTable dtG = ClsDB.GetGridTableMydata(strConn);
             if (dtG != null) {
                 progressBar2.Visible = true;
-                AddInstallGrid2(connectString, dtG);
+                AddInstallGrid2(connectString, dtG, kyokaID);
                 progressBar2.Visible = false;
             }
             DataTable dtPr = ClsDB.GetPrintsMydata(strConn);
             if (dtPr != null) {
                 progressBar2.Visible = true;
-                AddInstallPrint2(connectString, dtPr);
+                AddInstallPrint2(connectString, dtPr, kyokaID);
                 progressBar2.Visible = false;
             }
             DataTable dtPrl = ClsDB.GetPrintListMydata(strConn);
             if (dtPrl != null) {
                 progressBar2.Visible = true;
-                AddInstallPrintList2(connectString, dtPrl);
+                AddInstallPrintList2(connectString, dtPrl, kyokaID);
                 progressBar2.Visible = false;
             }
         }
@@ -809,12 +817,14 @@ namespace CalriTix.UserForms {
                     if (sID == sID2) {
                         iCnt = 1;
                         if (stitle == stitle2) {
-                            // Same ID and title but a different path: the title gains "-2" and the
-                            // counters advance, but no row is added inside this loop.
+                            // Same ID and title but a different path: the row is added under a fresh
+                            // ID with "-2" on its title, and its file is copied.
                             if (spath != spath2) {
                                 stitle = stitle + "-2";
                                 iMaxID++;
                                 iMaxSort++;
+                                TemplateNameADD(outConn, iMaxID, stitle, spath, iMaxSort, sw);
+                                CopyNameWordPng(copyPath, spath, strKyokaId, sw);
                             }
                         }
                         else {

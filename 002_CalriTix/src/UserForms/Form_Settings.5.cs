@@ -624,15 +624,14 @@ namespace CalriTix.UserForms
                         try
                         {
                             new SqlCeCommandBuilder(adp);
-                            // Failures while writing back are swallowed, so a partial or failed
-                            // renumber gives no message. Only errors during open or fill are
-                            // shown.
+                            // A failure while writing back is shown, as errors during open or fill
+                            // are.
                             adp.Update(dst, "Text");
                             MyTbl.AcceptChanges();
                         }
-                        catch
+                        catch (Exception ex)
                         {
-                            ;
+                            System.Windows.Forms.MessageBox.Show(ex.Message);
                         }
                     }
                 }

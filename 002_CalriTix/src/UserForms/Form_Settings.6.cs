@@ -167,6 +167,9 @@ namespace CalriTix.UserForms
                     // あわせて採番の最大値も取得しておく。
                     QBaseID = GetMaxQID(connect);
                     PBaseID = GetMaxPID(connect);
+                    // As in buttonInport_Click: the old data's 200000 moves past the local maximum.
+                    if (QBaseID > 200000) { QBaseID++; }
+                    if (PBaseID > 200000) { PBaseID++; }
                     string strWordCopyMyDataPath = "";
                     string strWordCopyMyDataTargetPath = "";
                     string ret = "";
@@ -208,7 +211,7 @@ namespace CalriTix.UserForms
                     DBPrintIDHenkou(connectBK, PBaseID);
 
                     // 6.玲央館WHへの情報取り込み
-                    DBInport(connectBK, connect);
+                    DBInport(connectBK, connect, kyokaid);
                 }
                 progressBar2.Visible = true;
 
@@ -787,7 +790,7 @@ namespace CalriTix.UserForms
                         da.Update(mySet, "Text");
                         dtbl.AcceptChanges();
                     }
-                    catch { }
+                    catch (Exception exUp) { MessageBox.Show(exUp.Message); }
                 }
                 catch (SqlCeException ex)
                 {
@@ -854,7 +857,7 @@ namespace CalriTix.UserForms
                         da.Update(mySet, "Text");
                         dtbl.AcceptChanges();
                     }
-                    catch { }
+                    catch (Exception exUp) { MessageBox.Show(exUp.Message); }
                 }
                 catch (SqlCeException ex)
                 {

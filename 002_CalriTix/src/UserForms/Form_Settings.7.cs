@@ -65,15 +65,14 @@ namespace CalriTix.UserForms
                     try
                     {
                         // Update needs the adapter's command builder to generate the INSERT
-                        // statement; a failure here is swallowed, so no rows are written and no
-                        // message is shown.
+                        // statement; a failure here is shown.
                         new SqlCeCommandBuilder(ceadp);
                         ceadp.Update(ds1, "Text");
                         cetbl.AcceptChanges();
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        MessageBox.Show(ex.Message);
                     }
                 }
                 catch (SqlCeException e)
@@ -132,9 +131,9 @@ namespace CalriTix.UserForms
                         ceadp.Update(ds1, "Text");
                         cetbl.AcceptChanges();
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        MessageBox.Show(ex.Message);
                     }
                 }
                 catch (SqlCeException e)
@@ -207,9 +206,9 @@ namespace CalriTix.UserForms
                         ceadp.Update(ds1, "Text");
                         cetbl.AcceptChanges();
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        MessageBox.Show(ex.Message);
                     }
                 }
                 catch (SqlCeException e)
@@ -637,12 +636,12 @@ namespace CalriTix.UserForms
 
                     //取り込んだデータをマージさせる
                     string errMess = ClsDB.DbMarge();
-                    // On a merge error the button stays disabled and the cursor and progress bar
-                    // are not reset.
+                    // On a merge error the button is enabled again, as on the other error paths.
                     if (errMess != "")
                     {
                         MessageBox.Show(errMess);
                         Globals.ThisAddIn.CurrentKyokaID = kyoka;
+                        buttonExec.Enabled = true;
                         Run_Flg = false;
                         return;
                     }

@@ -379,9 +379,10 @@ namespace CalriTix.UserForms
 
         private void ReadCategoryFile(string strFileName)
         {
+            System.IO.StreamReader sr = null;
             try
             {
-                System.IO.StreamReader sr = new System.IO.StreamReader(strFileName, System.Text.Encoding.Default);
+                sr = new System.IO.StreamReader(strFileName, System.Text.Encoding.Default);
                 string strReader;
                 string[] str = null;
                 int ia = 0;
@@ -423,7 +424,16 @@ namespace CalriTix.UserForms
             }
             catch
             {
+                // No categories from a file that can't be read, not those of an earlier call.
+                maxAry = 0;
                 System.Windows.Forms.MessageBox.Show("カテゴリ変換ファイルが読めません！");
+            }
+            finally
+            {
+                if (sr != null)
+                {
+                    sr.Close();
+                }
             }
         }
 
@@ -437,6 +447,9 @@ namespace CalriTix.UserForms
 
             // リソースのロード
             System.Data.DataTable dtbl = CalriTix.MyClass.ClsDB.GetMondaiMydata(strConnWK);
+            // The WORK print_list takes each new id negated, so a later question whose old id
+            // equals it does not move those rows again; the signs are turned back after the loop.
+            System.Collections.Generic.List<int> newIDs = new System.Collections.Generic.List<int>();
             if (dtbl != null)
             {
                 int ndtCount = dtbl.Rows.Count;
@@ -456,7 +469,8 @@ namespace CalriTix.UserForms
                         // リソースに対応する GridTbl
                         System.Data.DataTable dtblGrid = GetGridTableMydata(strConnWK, strMonid);
                         AddInstallMyGrid(strConnMy, dtblGrid, strMonid, maxid);
-                        UpdateMyPrintList(strConnWK, strMonid, maxid);
+                        UpdateMyPrintList(strConnWK, strMonid, -maxid);
+                        newIDs.Add(maxid);
                         // リソースに対応する property_values
                         System.Data.DataTable dtblPro = GetPropertydata(strConnWK, strMonid);
                         AddPropatyValue(strConnMy, dtblPro, maxid);
@@ -482,6 +496,10 @@ namespace CalriTix.UserForms
                         }
                     }
                 }
+            }
+            foreach (int newID in newIDs)
+            {
+                UpdateMyPrintList(strConnWK, (-newID).ToString(), newID);
             }
 
             // プリントのロード
@@ -695,8 +713,10 @@ namespace CalriTix.UserForms
                         da.Update(ds, "Text");
                         dt.AcceptChanges();
                     }
-                    catch
-                    { }
+                    catch (System.Exception exUp)
+                    {
+                        System.Windows.Forms.MessageBox.Show(exUp.Message);
+                    }
 
 
                 }
