@@ -29,6 +29,7 @@ namespace Tests
             using (var answer = new Answer())
             {
                 Assert.Equal("1800001", ClsDB.GetMondaiID("Math"));
+                Assert.Equal("10001", ClsDB.GetPrintID2("Math", 1, 1));   // a supplied print id, below 200000
                 Questions(root, Current(root));
                 Assert.Equal("200002", ClsDB.GetMondaiID2("Math", 2, 1));
                 Assert.Equal("200002", ClsDB.GetMondaiID("Math"));
@@ -145,6 +146,10 @@ namespace Tests
                 Assert.Equal(0, ClsDB.UppdateGridTbl("Math", "200001", 1));
                 Assert.Equal("中学", TestRoot.Sql(Current(root), "SELECT K1002 FROM GridTbl WHERE id = 200001"));
                 Assert.Equal(1, ClsDB.GetDataSetGrid("Math", "200001", 1).Rows.Count);
+                // A supplied grid row and a property type that has no column: only the columns count.
+                TestRoot.Sql(root.Db("Math/Repository.sdf"), "INSERT INTO GridTbl (id, title) VALUES (100, '提供1')");
+                TestRoot.Sql(root.Db("Math/Repository.sdf"), "INSERT INTO property_values (question_id, type_id, value) VALUES (200001, 1099, '外')");
+                Assert.False(ClsDB.IsKomokuExistGridtbl("Math", "K1099"));
                 Assert.Equal(0, ClsDB.AddGridTbl("Math"));
                 Assert.Equal("高校", TestRoot.Sql(root.Db("Math/Repository.sdf"), "SELECT K1002 FROM GridTbl WHERE id = 200001"));
                 ClsDB.KoshinbiUpdate("Math", "200001");
@@ -166,6 +171,8 @@ namespace Tests
 
                 string[] fields = new string[30];
                 for (int i = 0; i < fields.Length; i++) fields[i] = "";
+                // A subject code PropertyConv lacks takes the non-math layout, and its booklet cell is empty.
+                Assert.Equal(0, ClsDB.ExcelPropertySave("Math", "1800002", fields));
                 fields[12] = "1800001.docx";
                 fields[13] = "二次関数";
                 Assert.Null(ClsDB.ExcelQuestionExist("Math", fields));

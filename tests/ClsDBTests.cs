@@ -117,6 +117,33 @@ namespace Tests
         }
 
         [Fact]
+        public void AMergeWriteThatFailsIsShown()
+        {
+            using (var root = new TestRoot("Math"))
+            using (var answer = new Answer())
+            {
+                // The subject's database already holds the user's question and print under the same keys, and refuses properties.
+                foreach (string db in new[] { "Math/Repository.sdf", "Math/u01/Repository.sdf" })
+                {
+                    TestRoot.Sql(root.Db(db), "INSERT INTO questions (id, title) VALUES (200001, '自作1')");
+                    TestRoot.Sql(root.Db(db), "INSERT INTO prints (id, title) VALUES (200001, 'テスト')");
+                }
+                TestRoot.Sql(root.Db("Math/u01/Repository.sdf"), "INSERT INTO property_values (question_id, type_id, value) VALUES (200001, 1001, '数学')");
+                TestRoot.Sql(root.Db("Math/Repository.sdf"), "CREATE TRIGGER pv BEFORE INSERT ON property_values BEGIN SELECT RAISE(ABORT, 'property_values refused'); END");
+                Assert.Equal("", ClsDB.DbMarge());
+                Assert.True(answer.Texts.Count == 3, answer.All);
+
+                // The user's print_list and GridTbl refuse rows: rebuilding them from Current is shown too.
+                answer.Texts.Clear();
+                TestRoot.Sql(root.Db("Math/Current/Repository.sdf"), "INSERT INTO print_list VALUES (200001, 1, 200001, NULL, NULL); INSERT INTO GridTbl (id, title) VALUES (200001, '自作1')");
+                TestRoot.Sql(root.Db("Math/u01/Repository.sdf"), "CREATE TRIGGER pl BEFORE INSERT ON print_list BEGIN SELECT RAISE(ABORT, 'print_list refused'); END; CREATE TRIGGER gt BEFORE INSERT ON GridTbl BEGIN SELECT RAISE(ABORT, 'GridTbl refused'); END");
+                Assert.Equal("", ClsDB.DbMargeCurennt());
+                Assert.Contains("print_list refused", answer.All);
+                Assert.Contains("GridTbl refused", answer.All);
+            }
+        }
+
+        [Fact]
         public void MissingDatabaseIsReportedByMessage()
         {
             using (var root = new TestRoot())
@@ -124,6 +151,7 @@ namespace Tests
             {
                 File.Delete(root.Db("Configure.sdf"));
                 Assert.Null(ClsDB.GetDataSetTextBooks());
+                Assert.Equal("", ClsDB.GetInstallKyokas());
                 Assert.Contains("Configure.sdf", answer.All);
                 Assert.False(File.Exists(root.Db("Configure.sdf")));
             }

@@ -41,5 +41,24 @@ namespace Tests
                 form.Dispose();
             }
         }
+
+        [Fact]
+        public void AWriteTheOldImportCannotMakeIsShown()
+        {
+            using (var old = new OldInstall())
+            using (var root = new TestRoot("Math"))
+            using (var answer = new Answer(DialogResult.Yes))
+            {
+                TestRoot.Sql(OldInstall.Old + "/Configure.sdf", "UPDATE repositories SET installed = 0 WHERE code <> 'Math'");
+                old.Subject("Math");
+                TestRoot.Sql(OldInstall.Old + "/Math/Repository.sdf", "INSERT INTO property_values (question_id, type_id, value, created, modified) VALUES (100, 1001, '数学', '2014-04-01', '2014-04-01'); INSERT INTO GridTbl (id, title, my_flg, filename, created, modified) VALUES (100, '提供', '収録データ', '100-1.docx', '2014-04-01', '2014-04-01')");
+                TestRoot.Sql(root.Db("Math/Repository.sdf"), "CREATE TRIGGER pv BEFORE INSERT ON property_values BEGIN SELECT RAISE(ABORT, 'property_values refused'); END");
+                Form_Settings form = AddIn.Open(root);
+                AddIn.Click(form, "buttonOldVer");
+                AddIn.Click(form, "buttonExec");
+                Assert.Contains("property_values refused", answer.All);
+                form.Dispose();
+            }
+        }
     }
 }
