@@ -573,8 +573,8 @@ namespace CalriTix.UserForms {
                     // offsets, or file names and row IDs would differ.
                     mx_q_id = GetMaxQID(slocalConnectionString);
                     mx_p_id = GetMaxPID(slocalConnectionString);
-                    // Own IDs start at 200000, so a local maximum above it shifts one more: the
-                    // backup's 200000 then moves past the local maximum.
+                    // The own-data range includes 200000, so a local maximum above it shifts one
+                    // more: the backup's 200000 then moves past the local maximum.
                     if (mx_q_id > 200000) { mx_q_id++; }
                     if (mx_p_id > 200000) { mx_p_id++; }
 
