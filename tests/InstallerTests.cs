@@ -47,7 +47,7 @@ namespace Tests
     public class InstallerTests
     {
         static readonly Encoding Sjis = Encoding.GetEncoding("Shift_JIS");
-        static readonly string Medium = Path.GetFullPath(Path.Combine(TestRoot.Data, "../../../../../001_WindowsFormsApplication1/bin/Debug/net48"));
+        static readonly string Medium = Path.GetFullPath(Path.Combine(TestRoot.Data, "../../../../../WindowsFormsApplication1/bin/Debug/net48"));
 
         static T Get<T>(Form f, string name) where T : Control { return (T)f.Controls.Find(name, true)[0]; }
 
