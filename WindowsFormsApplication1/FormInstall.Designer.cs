@@ -175,7 +175,7 @@ namespace WindowsFormsApplication1
             this.buttonEnd.TabIndex = 12;
             this.buttonEnd.Text = "キャンセル";
             this.buttonEnd.UseVisualStyleBackColor = true;
-            this.buttonEnd.Click += new System.EventHandler(this.button3_Click);
+            this.buttonEnd.Click += new System.EventHandler(this.buttonEnd_Click);
             // 
             // buttonAddin
             // 

@@ -31,7 +31,7 @@ namespace WindowsFormsApplication1
         bool IsKyokaInstaled;
         bool IsAddinOK;
         bool IsAddinUninstall;
-        bool IsAboat;
+        bool IsAbort;
         bool IsMathInstaled;
         bool IsScienceInstaled;
         bool bolInstErr_F;
@@ -85,9 +85,6 @@ namespace WindowsFormsApplication1
             OperatingSystem os = System.Environment.OSVersion;
 
             string strver;
-            // The numeric form is overwritten at once. The checks below use os.Version, and strver
-            // is used only for the Service Pack text.
-            strver = os.Version.Major.ToString() + "." + os.Version.Minor.ToString();
             strver = System.Environment.OSVersion.VersionString;
             strOS = "NG";
             IsVista78 = false;
@@ -96,13 +93,13 @@ namespace WindowsFormsApplication1
             if (os.Platform != PlatformID.Win32NT && Type.GetType("Mono.Runtime") == null)
             {
                 MessageBox.Show("このシステムは、OSが [Windows XP(SP3)/Vista/7]でないと動作いたしません。");
-                IsAboat = true;
+                IsAbort = true;
                 return;
             }
             if (os.Version.Major < 5)
             {
                 MessageBox.Show("このシステムは、OSが [Windows XP Service Pack 3]以上でないと動作いたしません。");
-                IsAboat = true;
+                IsAbort = true;
                 return;
             }
             if (os.Version.Major == 5)
@@ -110,7 +107,7 @@ namespace WindowsFormsApplication1
                 if (os.Version.Minor < 1)
                 {
                     MessageBox.Show("このシステムは、OSが [Windows XP Service Pack 3]以上でないと動作いたしません。");
-                    IsAboat = true;
+                    IsAbort = true;
                     return;
                 }
                 if (os.Version.Minor == 1)
@@ -120,7 +117,7 @@ namespace WindowsFormsApplication1
                     if (strver.Contains("Service Pack 3") == false)
                     {
                         MessageBox.Show("このシステムは、OSが [Windows XP Service Pack 3]以上でないと動作いたしません。");
-                        IsAboat = true;
+                        IsAbort = true;
                         return;
                     }
                     else
@@ -155,9 +152,9 @@ namespace WindowsFormsApplication1
                 }
                 IsVista78 = true;
             }
-            string test;
-            test = GetOSName();
-            if (test.IndexOf("Windows 10") >= 0)
+            string strOSName;
+            strOSName = GetOSName();
+            if (strOSName.IndexOf("Windows 10") >= 0)
             {
                 comboBoxOS.SelectedIndex = 4;
                 strOS = "10";
@@ -328,7 +325,7 @@ namespace WindowsFormsApplication1
             }
         }
 
-        private void button3_Click(object sender, EventArgs e)
+        private void buttonEnd_Click(object sender, EventArgs e)
         {
             Close();
         }
@@ -339,7 +336,7 @@ namespace WindowsFormsApplication1
             string OutPath = textBoxMyPrint.Text;
             string user_id = "default";
             string user_name = "デフォルト";
-            string myquestion = "";
+            string strInstallKyoka = "";
             string strAccount;
             strAccount = Environment.UserDomainName + "\\" + Environment.UserName;
 
@@ -577,30 +574,30 @@ namespace WindowsFormsApplication1
                     if (arrayn[i] == 1)
                     {
                         ArrayList alExFolder = new ArrayList();
-                        string str1, sraotemp;
-                        sraotemp = arrays[i];
+                        string str1, strKyokaCode;
+                        strKyokaCode = arrays[i];
                         // KyokaID keeps the last subject moved, and that is saved below as
                         // CurrentKyoka. With Math and Biology installed, CurrentKyoka becomes
                         // "Biology".
-                        KyokaID = sraotemp;
-                        if (myquestion == "")
+                        KyokaID = strKyokaCode;
+                        if (strInstallKyoka == "")
                         {
-                            myquestion = sraotemp;
+                            strInstallKyoka = strKyokaCode;
                         }
                         else
                         {
                             // InstallKyoka is a pipe-separated list in slot order. For example,
                             // Math and Chemistry give "Math|Chemistry".
-                            myquestion = myquestion + "|" + sraotemp;
+                            strInstallKyoka = strInstallKyoka + "|" + strKyokaCode;
                         }
 
                         //提供データフォルダのコピー
-                        oldTkMondaiPath = ClsDB.GetPathNameOld(sraotemp, "question");
-                        oldTkPrintPath = ClsDB.GetPathNameOld(sraotemp, "print");
-                        oldMyPrintPath = ClsDB.GetPathNameOld(sraotemp, "my_print");
+                        oldTkMondaiPath = ClsDB.GetPathNameOld(strKyokaCode, "question");
+                        oldTkPrintPath = ClsDB.GetPathNameOld(strKyokaCode, "print");
+                        oldMyPrintPath = ClsDB.GetPathNameOld(strKyokaCode, "my_print");
 
-                        sourceDirName = exePath + "\\DATA\\TEIKYODATA\\" + sraotemp;
-                        destDirName = newTkPath + "\\" + sraotemp;
+                        sourceDirName = exePath + "\\DATA\\TEIKYODATA\\" + strKyokaCode;
+                        destDirName = newTkPath + "\\" + strKyokaCode;
                         if (Directory.Exists(destDirName) == false)
                         {
                             Directory.CreateDirectory(destDirName);
@@ -613,7 +610,7 @@ namespace WindowsFormsApplication1
                         alExFolder.Add(str1);
 
                         sourceDirName = oldTkMondaiPath;
-                        destDirName = newTkPath + "\\" + sraotemp + "\\" + sraotemp + "_問題";
+                        destDirName = newTkPath + "\\" + strKyokaCode + "\\" + strKyokaCode + "_問題";
 
                         // This is the folder total shown as the denominator in the status text. It
                         // counts subfolders only, while CopyDirectoryEX also counts the top
@@ -626,8 +623,8 @@ namespace WindowsFormsApplication1
                         CopyDirectoryEX(sourceDirName, destDirName, true, alExFolder);
 
                         //新システムフォルダへのコピー
-                        sourceDirName = oldSystemPath + "\\SysavelHS\\" + sraotemp;
-                        destDirName = newSystemPath + "\\SysavelHS\\" + sraotemp;
+                        sourceDirName = oldSystemPath + "\\SysavelHS\\" + strKyokaCode;
+                        destDirName = newSystemPath + "\\SysavelHS\\" + strKyokaCode;
                         if (Directory.Exists(destDirName) == false)
                         {
                             Directory.CreateDirectory(destDirName);
@@ -640,17 +637,17 @@ namespace WindowsFormsApplication1
                         alExFolder.Add(str1);
                         str1 = "myquestion";
                         alExFolder.Add(str1);
-                        str1 = sraotemp + "_問題";
+                        str1 = strKyokaCode + "_問題";
                         alExFolder.Add(str1);
-                        str1 = sraotemp + "_プリント";
+                        str1 = strKyokaCode + "_プリント";
                         alExFolder.Add(str1);
-                        str1 = sraotemp + "_マイプリント";
+                        str1 = strKyokaCode + "_マイプリント";
                         alExFolder.Add(str1);
 
                         CopyDirectoryEX(sourceDirName, destDirName, true, alExFolder);
 
                         //Repository.sdfをCurrentフォルダへコピー
-                        destDirName = newSystemPath + "\\SysavelHS\\" + sraotemp;
+                        destDirName = newSystemPath + "\\SysavelHS\\" + strKyokaCode;
 
                         string tempstr;
                         string sourceFileName;
@@ -708,7 +705,7 @@ namespace WindowsFormsApplication1
                         ClsDB.DeleteTeikyoMyDB(strDataPath, 0);
 
                         //マイデータフォルダへのコピー
-                        tempstr = newMyDataPath + "\\" + sraotemp;
+                        tempstr = newMyDataPath + "\\" + strKyokaCode;
                         if (Directory.Exists(tempstr) == false)
                         {
                             Directory.CreateDirectory(tempstr);
@@ -716,13 +713,13 @@ namespace WindowsFormsApplication1
                         }
                         // Old MyData from the question and print folders, and the whole old
                         // my-print folder, end up under the user's data folder split by subject.
-                        destDirName = tempstr + "\\" + sraotemp + "_問題\\MyData";
+                        destDirName = tempstr + "\\" + strKyokaCode + "_問題\\MyData";
                         sourceDirName = oldTkMondaiPath + "\\MyData";
                         CopyDirectory(sourceDirName, destDirName, true);
-                        destDirName = tempstr + "\\" + sraotemp + "_プリント\\MyData";
+                        destDirName = tempstr + "\\" + strKyokaCode + "_プリント\\MyData";
                         sourceDirName = oldTkPrintPath + "\\MyData";
                         CopyDirectory(sourceDirName, destDirName, true);
-                        destDirName = tempstr + "\\" + sraotemp + "_マイプリント";
+                        destDirName = tempstr + "\\" + strKyokaCode + "_マイプリント";
                         sourceDirName = oldMyPrintPath;
                         CopyDirectory(sourceDirName, destDirName, true);
                     }
@@ -733,7 +730,7 @@ namespace WindowsFormsApplication1
                 SetEnv.UserPath = OutPath;
                 SetEnv.NetworkPath = NetPath;
                 SetEnv.CurrentKyoka = KyokaID;
-                SetEnv.InstallKyoka = myquestion;
+                SetEnv.InstallKyoka = strInstallKyoka;
                 SetEnv.PrintTemplate_M = "B5";
                 SetEnv.PrintTemplate_S = "B5";
                 // A user ID that is already listed keeps its old name in UsersDic, because Add
@@ -1032,8 +1029,8 @@ namespace WindowsFormsApplication1
             string filefolder = Path.GetFileName(inFolder);
             for (int i = 0; i < ExList.Count; i++)
             {
-                string test = (string)ExList[i];
-                if (filefolder.ToUpper() == test.ToUpper())
+                string strExFolder = (string)ExList[i];
+                if (filefolder.ToUpper() == strExFolder.ToUpper())
                 {
                     return true;
                 }
@@ -1165,9 +1162,9 @@ namespace WindowsFormsApplication1
 
         private void FormInstall_Activated(object sender, EventArgs e)
         {
-            // Load cannot close the form itself, so Load sets IsAboat and the first activation
+            // Load cannot close the form itself, so Load sets IsAbort and the first activation
             // closes it.
-            if (IsAboat)
+            if (IsAbort)
             {
                 this.Close();
             }
@@ -1237,11 +1234,11 @@ Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ExpKey, false);
 
         private void comboBoxWordVer_SelectedIndexChanged(object sender, EventArgs e)
         {
-            int tataki;
-            tataki = comboBoxWordVer.SelectedIndex;
+            int intIndex;
+            intIndex = comboBoxWordVer.SelectedIndex;
             // Picking a version by hand sets the same package and bitness that automatic detection
             // would set for that entry. The indexes follow the combo box item order.
-            switch (tataki)
+            switch (intIndex)
             {
                 case 0:// Word2007
                     WordVer = "2007";
@@ -1283,13 +1280,13 @@ Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ExpKey, false);
             string strSystem;
             strSystem = ClsDB.GetSysavelRoot();
 
-            string tatemp;
-            tatemp = strSystem + "\\SysavelHS\\" + "デフォルト";
+            string strDefaultFolder;
+            strDefaultFolder = strSystem + "\\SysavelHS\\" + "デフォルト";
             SetEnv.LocalPath = strSystem;
             // The default my-data path follows the entered user name, for example
             // ...\SysavelHS\デフォルト becomes ...\SysavelHS\Taro. A path the user chose is left
             // alone.
-            if (textBoxUserName.Text.Length > 0 && textBoxMyPrint.Text == tatemp)
+            if (textBoxUserName.Text.Length > 0 && textBoxMyPrint.Text == strDefaultFolder)
             {
                 textBoxMyPrint.Text = SetEnv.LocalPath + "\\SysavelHS\\" + textBoxUserName.Text;
             }
@@ -1298,16 +1295,16 @@ Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ExpKey, false);
         private void buttonData_Click(object sender, EventArgs e)
         {
             DialogResult result;
-            string tataki;
+            string strStartFolder;
             if (textBoxData.Text == "インストールされていません！" || textBoxData.Text.Length == 0)
             {
-                tataki = @"C:\Documents and Settings";
+                strStartFolder = @"C:\Documents and Settings";
             }
             else
             {
-                tataki = textBoxData.Text;
+                strStartFolder = textBoxData.Text;
             }
-            folderBrowserDialog1.SelectedPath = tataki;
+            folderBrowserDialog1.SelectedPath = strStartFolder;
             folderBrowserDialog1.Description = "問題データをインストールするフォルダを選択してください。";
             folderBrowserDialog1.ShowNewFolderButton = true;
 
@@ -1322,16 +1319,16 @@ Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ExpKey, false);
         private void button2_Click(object sender, EventArgs e)
         {
             DialogResult result;
-            string strtataki;
+            string strStartFolder;
             if (textBoxMyPrint.Text == "インストールされていません！" || textBoxMyPrint.Text.Length == 0)
             {
-                strtataki = @"C:\Documents and Settings";
+                strStartFolder = @"C:\Documents and Settings";
             }
             else
             {
-                strtataki = textBoxMyPrint.Text;
+                strStartFolder = textBoxMyPrint.Text;
             }
-            folderBrowserDialog1.SelectedPath = strtataki;
+            folderBrowserDialog1.SelectedPath = strStartFolder;
             folderBrowserDialog1.Description = "マイプリントデータを保存するフォルダを選択してください。";
             folderBrowserDialog1.ShowNewFolderButton = true;
 

@@ -142,7 +142,7 @@ namespace CalriTix.UserForms
             this.button_OK1.Click += new System.EventHandler(this.button_OK1_Click);
             this.button11.Click += new System.EventHandler(this.button11_Click);
             this.dataGridView2.CellValueChanged += new System.Windows.Forms.DataGridViewCellEventHandler(this.dataGridView2_CellValueChanged);
-            this.button7.Click += new System.EventHandler(this.button7_Click_1);
+            this.button7.Click += new System.EventHandler(this.button7_Click);
             this.button1.Click += new System.EventHandler(this.button1_Click);
             this.button2.Click += new System.EventHandler(this.button2_Click);
             this.button3.Click += new System.EventHandler(this.button3_Click);
@@ -152,11 +152,11 @@ namespace CalriTix.UserForms
             this.button_OK2.Click += new System.EventHandler(this.button_OK2_Click);
             this.button9.Click += new System.EventHandler(this.button9_Click);
             this.textBox_Questions.TextChanged += new System.EventHandler(this.textBox_Questions_TextChanged);
-            this.textBox_MyPrint.TextChanged += new System.EventHandler(this.textBox_MyPrint_TextChanged_1);
+            this.textBox_MyPrint.TextChanged += new System.EventHandler(this.textBox_MyPrint_TextChanged);
             this.textBox_Images.TextChanged += new System.EventHandler(this.textBox_Images_TextChanged);
             this.button_FolderSelect1.Click += new System.EventHandler(this.button_FolderSelect1_Click);
             this.button_MyPrint.Click += new System.EventHandler(this.button_MyPrint_Click);
-            this.button_OK3.Click += new System.EventHandler(this.button7_Click);
+            this.button_OK3.Click += new System.EventHandler(this.button_OK3_Click);
             this.button_Apply1.Click += new System.EventHandler(this.button_Apply1_Click);
             this.buttonMydataSave.Click += new System.EventHandler(this.buttonMydataSave_Click);
             this.buttonMydataFukki.Click += new System.EventHandler(this.buttonMydataFukki_Click);

@@ -18,7 +18,7 @@ namespace CalriTix.UserForms
         /// </summary>
         /// <param name="sender">イベント発生させたオブジェクト</param>
         /// <param name="e">Eventパラメーター</param>
-        private void button7_Click(object sender, EventArgs e)
+        private void button_OK3_Click(object sender, EventArgs e)
         {
             // 提供データ等があるパスを指定する
             string strNetworkPath = Globals.ThisAddIn.NetworkPath;
@@ -510,7 +510,7 @@ namespace CalriTix.UserForms
             button_OK1.Enabled = true;
         }
 
-        private void button7_Click_1(object sender, System.EventArgs e)
+        private void button7_Click(object sender, System.EventArgs e)
         {
             string strPath = CalriTix.MyClass.ClsDB.GetSysavelRoot();
             string strID = Globals.ThisAddIn.UserID;
@@ -604,7 +604,7 @@ namespace CalriTix.UserForms
             }
         }
 
-        private void textBox_MyPrint_TextChanged_1(object sender, EventArgs e)
+        private void textBox_MyPrint_TextChanged(object sender, EventArgs e)
         {
             if (LoadFlag == false)
             {
