@@ -155,7 +155,7 @@ namespace CalriTix.MyClass
                     // Return codes: 0 when no GridTbl row or a NULL modified value, 2 when the
                     // stored time is earlier than dtOld, and 1 when it is equal or later. For
                     // example, a stored time of 10:00 against a dtOld of 11:00 gives 2.
-                    if (result == null || result == (object)DBNull.Value)
+                    if (result == null || result == DBNull.Value)
                     {
                         iRet = 0;
                     }
@@ -230,13 +230,12 @@ namespace CalriTix.MyClass
                     {
                         if (str.Length > 0)
                         {
-                            string ss2 = str;
                             String[] param;
                             // Lines are split on the full-width ＝, not the ASCII '='. Only
                             // param[0] and param[1] are used, so a value containing ＝ keeps just
                             // the text before it. A known key with no ＝ throws, which ends reading
                             // and returns the message.
-                            param = ss2.Split('＝');
+                            param = str.Split('＝');
                             // Unknown keys are ignored. A key that appears twice keeps its last
                             // value.
                             switch (param[0])
@@ -302,9 +301,8 @@ namespace CalriTix.MyClass
                     {
                         if (str.Length > 0)
                         {
-                            string ss3 = str;
                             String[] param;
-                            param = ss3.Split('|');
+                            param = str.Split('|');
                             Globals.ThisAddIn.UsersDic.Add(param[0], param[1]);
                         }
                     }
@@ -340,9 +338,8 @@ namespace CalriTix.MyClass
                     {
                         if (str.Length > 0)
                         {
-                            string ss2 = str;
                             String[] param;
-                            param = ss2.Split('＝');
+                            param = str.Split('＝');
                             switch (param[0])
                             {
                                 case "UserID":

@@ -855,7 +855,6 @@ namespace CalriTix.MyClass
         //名前の最大ID取得
         public static string GetNamesID2(string strConn, string strKubun)
         {
-            string conn = strConn;
             string strRet = "1001";
             object ret;
             int nowValue;
@@ -865,7 +864,7 @@ namespace CalriTix.MyClass
             string initValue = "1";
             string strSQL = "";
 
-            using (SqlCeConnection cn = new SqlCeConnection(conn))
+            using (SqlCeConnection cn = new SqlCeConnection(strConn))
             {
                 try
                 {
@@ -915,7 +914,6 @@ namespace CalriTix.MyClass
             int nowValue;
             bool flg = false;
 
-            string conn = strConn;
             string strSQL="";
 
             // This title counts as existing without opening the database, so the method returns
@@ -924,7 +922,7 @@ namespace CalriTix.MyClass
             {
                 return true;
             }
-            using (SqlCeConnection cn = new SqlCeConnection(conn))
+            using (SqlCeConnection cn = new SqlCeConnection(strConn))
             {
                 try
                 {
@@ -1024,7 +1022,6 @@ namespace CalriTix.MyClass
         //テンプレート取り込み用IDMAX取得
         public static string GetTemplatesID2(string strConn, string strKubun)
         {
-            string conn = strConn;
             // strKubun "id" starts ids at 1001. Any other value reads Max(sort) and starts at 1.
             string strRet = "1001";
             string initValue = "1";
@@ -1032,7 +1029,7 @@ namespace CalriTix.MyClass
             int nowValue;
             string strSQL = "";
 
-            using (SqlCeConnection cn = new SqlCeConnection(conn))
+            using (SqlCeConnection cn = new SqlCeConnection(strConn))
             {
                 try
                 {

@@ -234,9 +234,8 @@ namespace CalriTix.UserForms
         private string DbMargeAddMydata(string strConnWK, string strKyoka, string strDataFolder)
         {
             string ConnectionString = "";
-            string strKyokaim = strKyoka;
             string strUser = Globals.ThisAddIn.UserID;
-            string strFolderpath = Globals.ThisAddIn.LocalPath + "\\SysavelHS\\" + strKyokaim + "\\" + strUser;
+            string strFolderpath = Globals.ThisAddIn.LocalPath + "\\SysavelHS\\" + strKyoka + "\\" + strUser;
             string strConnMy = "Data Source=" + strFolderpath + "\\Repository.sdf;Password=;Persist Security Info=False";
 
             // リソースのロード
@@ -809,15 +808,13 @@ namespace CalriTix.UserForms
         {
             bool Ret = false;
             // 教科
-            string strKyoka = strKyokaID;
-
             string strOld = "";
             string strCur = "";
             string strFolder = "";
 
             strOld = CalriTix.MyClass.ClsDB.GetSysavelRootOld();
 
-            strCur = strOld + "\\SysavelHS\\" + strKyoka;
+            strCur = strOld + "\\SysavelHS\\" + strKyokaID;
             strFolder = strCur + "\\Repository.sdf";
 
             if (System.IO.File.Exists(strFolder))

@@ -615,8 +615,7 @@ namespace CalriTix.UserForms
                         int dataRows = MyTbl.Rows.Count;
                         for (int i = 0; i < dataRows; i++)
                         {
-                            string rSNC = MyTbl.Rows[i]["id"].ToString();
-                            int new_value = int.Parse(rSNC) + addvalue;
+                            int new_value = int.Parse(MyTbl.Rows[i]["id"].ToString()) + addvalue;
                             // Stored as text, then converted back by the DataTable column type
                             // when the value is assigned.
                             MyTbl.Rows[i]["id"] = new_value.ToString();

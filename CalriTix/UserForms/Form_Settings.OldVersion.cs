@@ -125,7 +125,6 @@ namespace CalriTix.UserForms
             // then skips the installed flag and the series update.
             if (!System.IO.Directory.Exists(strQuestionPath)) { return -1; }
 
-            string strSubjectID = kyokaid;
             string strUserID = Globals.ThisAddIn.UserID;
 
             string strSysavelRootOld = "";
@@ -139,10 +138,9 @@ namespace CalriTix.UserForms
                 strSysavelRootOld = ClsDB.GetSysavelRootOld();                          // 玲央館フォルダ（ドキュメントフォルダ）のルート
                 strKyokaFolderOld = strSysavelRootOld + "\\SysavelHS\\" + kyokaid;          // 玲央館フォルダ（ドキュメントフォルダ）
                 strOldFilePath = strKyokaFolderOld + "\\Repository.sdf";                  // 玲央館のパス
-                string strOldCopyFilePath = strOldFilePath;
 
                 // バックアップ先チェック
-                strBackFilePath = strLocalPath + "\\SysavelHS\\" + strSubjectID + "\\" + strUserID + "\\BACK";
+                strBackFilePath = strLocalPath + "\\SysavelHS\\" + kyokaid + "\\" + strUserID + "\\BACK";
                 string strBackFilePath2 = strBackFilePath + "\\RepositoryBK.sdf";
 
                 if (!System.IO.Directory.Exists(strBackFilePath))
@@ -153,16 +151,16 @@ namespace CalriTix.UserForms
                 // All renumbering below runs on this backup copy, never on the old Repository.sdf,
                 // so the old-version data stays as it was. The copy overwrites any backup left by
                 // an earlier run.
-                System.IO.File.Copy(strOldCopyFilePath, strBackFilePath2, true);
+                System.IO.File.Copy(strOldFilePath, strBackFilePath2, true);
 
                 string connectBK = "Data Source=" + strBackFilePath + "\\RepositoryBK.sdf" + ";Password=;Persist Security Info=False";
-                string strFolder = strLocalPath + "\\SysavelHS\\" + strSubjectID + "\\" + strUserID;
+                string strFolder = strLocalPath + "\\SysavelHS\\" + kyokaid + "\\" + strUserID;
                 string connect = "Data Source=" + strFolder + "\\Repository.sdf" + ";Password=;Persist Security Info=False";
 
                 // 登録済みかチェック
-                bool blcul = ClsDB.AllredyCopyed(connectBK, connect);
+                bool blnCopied = ClsDB.AllredyCopyed(connectBK, connect);
 
-                if (!blcul)
+                if (!blnCopied)
                 {
                     // あわせて採番の最大値も取得しておく。
                     QBaseID = GetMaxQID(connect);
@@ -175,7 +173,7 @@ namespace CalriTix.UserForms
                     string ret = "";
 
                     // 1. 問題フォルダ コピー
-                    strWordCopyMyDataPath = Globals.ThisAddIn.UserPath + "\\SysavelDB\\" + UserID + "\\" + strSubjectID + "\\" + strSubjectID + "_問題" + "\\MyData" + "\\0000";
+                    strWordCopyMyDataPath = Globals.ThisAddIn.UserPath + "\\SysavelDB\\" + UserID + "\\" + kyokaid + "\\" + kyokaid + "_問題" + "\\MyData" + "\\0000";
                     strWordCopyMyDataTargetPath = strQuestionPath + "\\MyData\\0000";
                     if (!System.IO.Directory.Exists(strWordCopyMyDataPath))
                     {
@@ -190,7 +188,7 @@ namespace CalriTix.UserForms
                         result = -1;
                     }
                     // 2. プリントフォルダ　コピー
-                    strWordCopyMyDataPath = Globals.ThisAddIn.UserPath + "\\SysavelDB\\" + UserID + "\\" + strSubjectID + "\\" + strSubjectID + "_プリント" + "\\MyData" + "\\0000";
+                    strWordCopyMyDataPath = Globals.ThisAddIn.UserPath + "\\SysavelDB\\" + UserID + "\\" + kyokaid + "\\" + kyokaid + "_プリント" + "\\MyData" + "\\0000";
                     strWordCopyMyDataTargetPath = strPrintPath + "\\MyData\\0000";
                     ret = CopyWordPng(strWordCopyMyDataTargetPath, strWordCopyMyDataPath, PBaseID);
                     if (ret != "")
@@ -198,7 +196,7 @@ namespace CalriTix.UserForms
                         result = -1;
                     }
                     // 3. マイプリントフォルダ　コピー
-                    strWordCopyMyDataPath = Globals.ThisAddIn.UserPath + "\\SysavelDB\\" + UserID + "\\" + strSubjectID + "\\" + strSubjectID + "_マイプリント";
+                    strWordCopyMyDataPath = Globals.ThisAddIn.UserPath + "\\SysavelDB\\" + UserID + "\\" + kyokaid + "\\" + kyokaid + "_マイプリント";
                     strWordCopyMyDataTargetPath = strMyPrintPath;
                     progressBar2.Visible = true;
                     // The trailing backslashes are part of the source and target paths handed to

@@ -255,21 +255,19 @@ namespace CalriTix.UserForms
 
         private void OldTkWordCopyNew(string oldPath, string newPath, Dictionary<string, string> DicG)
         {
-            string oldpath = oldPath;
-            string newpath = newPath;
             // A missing source folder is a silent no-op; any copy failure is also swallowed, so
             // callers cannot tell a partial copy from a full one.
             if (!Directory.Exists(oldPath))
             {
                 return;
             }
-            if (!Directory.Exists(newpath))
+            if (!Directory.Exists(newPath))
             {
-                Directory.CreateDirectory(newpath);
+                Directory.CreateDirectory(newPath);
             }
             try
             {
-                CopyDirectoryNew(oldpath + "\\", newpath + "\\", true, DicG);
+                CopyDirectoryNew(oldPath + "\\", newPath + "\\", true, DicG);
             }
             catch
             {
@@ -278,19 +276,17 @@ namespace CalriTix.UserForms
         }
         private void OldTkWordCopy(string oldPath, string newPath)
         {
-            string oldpath = oldPath;
-            string newpath = newPath;
             if (!Directory.Exists(oldPath))
             {
                 return;
             }
-            if (!Directory.Exists(newpath))
+            if (!Directory.Exists(newPath))
             {
-                Directory.CreateDirectory(newpath);
+                Directory.CreateDirectory(newPath);
             }
             try
             {
-                CopyDirectory(oldpath + "\\", newpath + "\\", true);
+                CopyDirectory(oldPath + "\\", newPath + "\\", true);
             }
             catch
             {
@@ -535,44 +531,44 @@ namespace CalriTix.UserForms
 
         private void buttonExec_Click(object sender, EventArgs e)
         {
-            bool nodata = false;
+            bool blnSelected = false;
             int iret = 0;
 
             Err_F = false;
 
-            int[] mw = new int[6];
-            string[] ns = { "Math", "Physical", "Chemistry", "Biology", "Earth", "Human" };
+            int[] selectFlags = new int[6];
+            string[] kyokaCodes = { "Math", "Physical", "Chemistry", "Biology", "Earth", "Human" };
 
             //  select checkBox
             if (checkBox_M.Checked)
             {
-                mw[0] = 1;
-                nodata = true;
+                selectFlags[0] = 1;
+                blnSelected = true;
             }
             if (checkBox_P.Checked)
             {
-                mw[1] = 1;
-                nodata = true;
+                selectFlags[1] = 1;
+                blnSelected = true;
             }
             if (checkBox_C.Checked)
             {
-                mw[2] = 1;
-                nodata = true;
+                selectFlags[2] = 1;
+                blnSelected = true;
             }
             if (checkBox_B.Checked)
             {
-                mw[3] = 1;
-                nodata = true;
+                selectFlags[3] = 1;
+                blnSelected = true;
             }
             if (checkBox_E.Checked)
             {
-                mw[4] = 1;
-                nodata = true;
+                selectFlags[4] = 1;
+                blnSelected = true;
             }
             if (checkBox_H.Checked)
             {
-                mw[5] = 1;
-                nodata = true;
+                selectFlags[5] = 1;
+                blnSelected = true;
             }
 
             KyokaList.Clear();
@@ -584,7 +580,7 @@ namespace CalriTix.UserForms
 
             string subjSelect = comboBox_DataSelect.Text;
 
-            if (nodata)
+            if (blnSelected)
             {
                 string mStr = "旧バージョンのデータをコピーしますか？" + Environment.NewLine;
                 mStr += "インストール済みの問題数により10～30分以上かかる場合があります。";
@@ -603,20 +599,20 @@ namespace CalriTix.UserForms
             buttonExec.Enabled = false;
             this.Refresh();
             Cursor.Current = Cursors.WaitCursor;
-            // The mw and ns arrays share indexes, so a checkbox flag at position i selects the
-            // subject name at the same position.
-            for (int i = 0; i < ns.Length; i++)
+            // The selectFlags and kyokaCodes arrays share indexes, so a checkbox flag at position i
+            // selects the subject name at the same position.
+            for (int i = 0; i < kyokaCodes.Length; i++)
             {
                 New_Flg = false;
-                if (mw[i] == 1)
+                if (selectFlags[i] == 1)
                 {
-                    iret = OldMydataCopy(ns[i]);
+                    iret = OldMydataCopy(kyokaCodes[i]);
                     // A negative result from OldMydataCopy means an error and 9 stops quietly;
                     // either one ends the run before the remaining subjects, and subjects already
                     // done stay imported.
                     if (iret < 0)
                     {
-                        MessageBox.Show(ns[i] + "旧バージョンデータはエラーで取り込めませんでした！");
+                        MessageBox.Show(kyokaCodes[i] + "旧バージョンデータはエラーで取り込めませんでした！");
                         buttonExec.Enabled = true;
                         Run_Flg = false;
                         return;
@@ -632,7 +628,7 @@ namespace CalriTix.UserForms
                     string kyoka = Globals.ThisAddIn.CurrentKyokaID;
                     // DbMarge works on the current subject, so the ID is switched for the merge
                     // and restored on both the success and the error path.
-                    Globals.ThisAddIn.CurrentKyokaID = ns[i];
+                    Globals.ThisAddIn.CurrentKyokaID = kyokaCodes[i];
 
                     //取り込んだデータをマージさせる
                     string errMess = ClsDB.DbMarge();

@@ -280,8 +280,8 @@ namespace CalriTix.UserForms {
             // Gives new IDs to the worksheets in the user's own database. The prints row, its
             // print_list rows and its files are all changed to the same new ID, so they stay
             // linked.
-            string dataconport2 = ClsDB.GetConnectStringKyoka(kyokaID);
-            DataTable dtt = ClsDB.GetPrintsMydata(dataconport2);
+            string strConn = ClsDB.GetConnectStringKyoka(kyokaID);
+            DataTable dtt = ClsDB.GetPrintsMydata(strConn);
 
             if (dtt != null) {
                 int prcnt = dtt.Rows.Count;
@@ -313,9 +313,9 @@ namespace CalriTix.UserForms {
         /// the old ID.
         /// </summary>
         private void PrintIdChange(string kyokaID, String motoID, String sakiID) {
-            string dataconport2 = ClsDB.GetConnectStringKyoka(kyokaID);
+            string strConn = ClsDB.GetConnectStringKyoka(kyokaID);
 
-            using (System.Data.SqlServerCe.SqlCeConnection conn = new System.Data.SqlServerCe.SqlCeConnection(dataconport2)) {
+            using (System.Data.SqlServerCe.SqlCeConnection conn = new System.Data.SqlServerCe.SqlCeConnection(strConn)) {
                 try {
                     conn.Open();
                     String stxt = "UPDATE prints SET id = @ID Where id = @MOTOID";
@@ -344,9 +344,9 @@ namespace CalriTix.UserForms {
         }
 
         private void PrintListIdChange(string kyokaID, String motoID, String sakiID) {
-            string dataconport2 = ClsDB.GetConnectStringKyoka(kyokaID);
+            string strConn = ClsDB.GetConnectStringKyoka(kyokaID);
 
-            using (System.Data.SqlServerCe.SqlCeConnection conn = new System.Data.SqlServerCe.SqlCeConnection(dataconport2)) {
+            using (System.Data.SqlServerCe.SqlCeConnection conn = new System.Data.SqlServerCe.SqlCeConnection(strConn)) {
                 try {
                     conn.Open();
                     // Moves every link row from the old worksheet ID to the new one, keeping the
@@ -535,8 +535,8 @@ namespace CalriTix.UserForms {
             String dirFrom = targetFolder + @"\DB";
             // Each subfolder of DB is a subject ID. Each one is imported in turn into the matching
             // local subject.
-            String[] sFiles = System.IO.Directory.GetDirectories(dirFrom, "*", System.IO.SearchOption.TopDirectoryOnly);
-            if (sFiles.Length == 0) {
+            String[] kyokaDirs = System.IO.Directory.GetDirectories(dirFrom, "*", System.IO.SearchOption.TopDirectoryOnly);
+            if (kyokaDirs.Length == 0) {
                 MessageBox.Show("退避データがありません！");
                 Cursor.Current = Cursors.Default;
                 return;
@@ -545,9 +545,9 @@ namespace CalriTix.UserForms {
             string myid = Globals.ThisAddIn.UserID;
             string lpath = Globals.ThisAddIn.LocalPath;
 
-            for (int i = 0; i < sFiles.Length; i++) {
-                string fs = sFiles[i];
-                fs = Path.GetFileName(fs);
+            for (int i = 0; i < kyokaDirs.Length; i++) {
+                string strKyoka = kyokaDirs[i];
+                strKyoka = Path.GetFileName(strKyoka);
 
                 int mx_q_id = 0;
                 int mx_p_id = 0;
@@ -555,17 +555,17 @@ namespace CalriTix.UserForms {
                     // The backup database is first copied to BACK\RepositoryBK.sdf, and all
                     // renumbering and title changes are made on that copy. The source backup is
                     // left as it is.
-                    string tfsPath1 = dirFrom + @"\" + fs + @"\" + copyUser + @"\Repository.sdf";
-                    string copyPath = lpath + @"\SysavelHS\" + fs + @"\" + myid + @"\BACK";
+                    string tfsPath1 = dirFrom + @"\" + strKyoka + @"\" + copyUser + @"\Repository.sdf";
+                    string copyPath = lpath + @"\SysavelHS\" + strKyoka + @"\" + myid + @"\BACK";
                     string tfPath = copyPath + @"\RepositoryBK.sdf";
                     if (!Directory.Exists(copyPath)) {
                         Directory.CreateDirectory(copyPath);
                     }
                     System.IO.File.Copy(tfsPath1, tfPath, true);
 
-                    string tfsPath = "Data Source=" + copyPath + @"\RepositoryBK.sdf;Password=;Persist Security Info=False";
+                    string strConnBK = "Data Source=" + copyPath + @"\RepositoryBK.sdf;Password=;Persist Security Info=False";
 
-                    string tfPath2 = lpath + @"\SysavelHS\" + fs + @"\" + myid;
+                    string tfPath2 = lpath + @"\SysavelHS\" + strKyoka + @"\" + myid;
                     string slocalConnectionString = "Data Source=" + tfPath2 + @"\Repository.sdf;Password=;Persist Security Info=False";
 
                     // The local maximum question and worksheet IDs are read before anything is
@@ -579,52 +579,52 @@ namespace CalriTix.UserForms {
                     if (mx_p_id > 200000) { mx_p_id++; }
 
                     string upath = Globals.ThisAddIn.UserPath;
-                    string tpath = upath + @"\SysavelDB" + @"\" + myid + @"\" + fs + @"\" + fs + @"_問題\MyData\0000";
-                    string fpath = targetFolder + @"\DATA\" + copyUser + @"\" + fs + @"\" + fs + @"_問題\MyData\0000";
+                    string tpath = upath + @"\SysavelDB" + @"\" + myid + @"\" + strKyoka + @"\" + strKyoka + @"_問題\MyData\0000";
+                    string fpath = targetFolder + @"\DATA\" + copyUser + @"\" + strKyoka + @"\" + strKyoka + @"_問題\MyData\0000";
 
                     // An empty return string means success. Any error stops the whole import, and
                     // subjects after this one are not processed.
-                    string ersl = CopyWordPng(fpath, tpath, mx_q_id);
-                    if (ersl != "") {
-                        MessageBox.Show(ersl);
+                    string strErr = CopyWordPng(fpath, tpath, mx_q_id);
+                    if (strErr != "") {
+                        MessageBox.Show(strErr);
                         MessageBox.Show("Word問題データのコピーエラーです！");
                         Cursor.Current = Cursors.Default;
                         return;
                     }
-                    tpath = upath + @"\SysavelDB" + @"\" + myid + @"\" + fs + @"\" + fs + @"_プリント\MyData\0000";
-                    fpath = targetFolder + @"\DATA\" + copyUser + @"\" + fs + @"\" + fs + @"_プリント\MyData\0000";
-                    ersl = CopyWordPng(fpath, tpath, mx_p_id);
-                    if (ersl != "") {
-                        MessageBox.Show(ersl);
+                    tpath = upath + @"\SysavelDB" + @"\" + myid + @"\" + strKyoka + @"\" + strKyoka + @"_プリント\MyData\0000";
+                    fpath = targetFolder + @"\DATA\" + copyUser + @"\" + strKyoka + @"\" + strKyoka + @"_プリント\MyData\0000";
+                    strErr = CopyWordPng(fpath, tpath, mx_p_id);
+                    if (strErr != "") {
+                        MessageBox.Show(strErr);
                         MessageBox.Show("Wordプリントデータのコピーエラーです！");
                         Cursor.Current = Cursors.Default;
                         return;
                     }
                     // The my-worksheet folder is copied whole, overwriting files of the same name.
-                    tpath = upath + @"\SysavelDB" + @"\" + myid + @"\" + fs + @"\" + fs + @"_マイプリント";
-                    fpath = targetFolder + @"\DATA\" + copyUser + @"\" + fs + @"\" + fs + @"_マイプリント";
+                    tpath = upath + @"\SysavelDB" + @"\" + myid + @"\" + strKyoka + @"\" + strKyoka + @"_マイプリント";
+                    fpath = targetFolder + @"\DATA\" + copyUser + @"\" + strKyoka + @"\" + strKyoka + @"_マイプリント";
                     progressBar2.Visible = true;
                     CopyDirectory(fpath + @"\", tpath + @"\", true);
 
                     // Order matters here. IDs must be shifted and clashing titles renamed on the
                     // backup copy before DBInport reads it. Otherwise imported rows would clash
                     // with local IDs.
-                    DBIDHenkou(tfsPath, mx_q_id);
-                    DBPrintIDHenkou(tfsPath, mx_p_id);
-                    UpdateQTitle(copyUser, tfsPath, slocalConnectionString);
-                    UpdatePTitle(copyUser, tfsPath, slocalConnectionString);
-                    UpdateGTitle(copyUser, tfsPath, slocalConnectionString);
-                    DBInport(tfsPath, slocalConnectionString, fs);
+                    DBIDHenkou(strConnBK, mx_q_id);
+                    DBPrintIDHenkou(strConnBK, mx_p_id);
+                    UpdateQTitle(copyUser, strConnBK, slocalConnectionString);
+                    UpdatePTitle(copyUser, strConnBK, slocalConnectionString);
+                    UpdateGTitle(copyUser, strConnBK, slocalConnectionString);
+                    DBInport(strConnBK, slocalConnectionString, strKyoka);
 
-                    string ftp = targetFolder + @"\DB\" + fs + @"\" + copyUser;
+                    string strUserDbFolder = targetFolder + @"\DB\" + strKyoka + @"\" + copyUser;
                     // Templates are handled with sw = 1 and name lists with sw = 2.
-                    CopyTemplateName(fs, ftp, tfsPath, slocalConnectionString, 1);
-                    CopyTemplateName(fs, ftp, tfsPath, slocalConnectionString, 2);
+                    CopyTemplateName(strKyoka, strUserDbFolder, strConnBK, slocalConnectionString, 1);
+                    CopyTemplateName(strKyoka, strUserDbFolder, strConnBK, slocalConnectionString, 2);
 
                     // DbMarge works on Globals.ThisAddIn.CurrentKyokaID. That value is set to this
                     // subject for the call and then put back.
                     string currentkyoka = Globals.ThisAddIn.CurrentKyokaID;
-                    Globals.ThisAddIn.CurrentKyokaID = fs;
+                    Globals.ThisAddIn.CurrentKyokaID = strKyoka;
                     ClsDB.DbMarge();
                     Globals.ThisAddIn.CurrentKyokaID = currentkyoka;
 

@@ -491,9 +491,7 @@ namespace CalriTix.UserForms
             Globals.ThisAddIn.CurrentDocName = newname; // 作成したファイル名を保存
 
             string tempFolder = MyClass.ClsDB.GetSettings("TempFolder");
-            string _dummy = tempFolder + "\\" + newname;
-
-            Object filename = _dummy;
+            Object filename = tempFolder + "\\" + newname;
             // Saving under a new name in the temp folder makes Word's document point at the copy.
             // Later saves of this document go to the temp file, not to the file at fname.
             doc.SaveAs2(ref filename, WdSaveFormat.wdFormatDocumentDefault);
@@ -571,9 +569,7 @@ namespace CalriTix.UserForms
             string dummyname = MyClass.ClsWord.GetNewDocumentName("名前欄") + ".docx";
             Globals.ThisAddIn.CurrentDocName = dummyname; // 作成したファイル名を保存
             string tempFolder = MyClass.ClsDB.GetSettings("TempFolder");
-            string _dummy = tempFolder + "\\" + dummyname;
-
-            Object filename = _dummy;
+            Object filename = tempFolder + "\\" + dummyname;
             doc.SaveAs2(ref filename, WdSaveFormat.wdFormatDocumentDefault);
 
             Grid2Changed = true;
@@ -752,9 +748,7 @@ namespace CalriTix.UserForms
             Globals.ThisAddIn.CurrentDocName = newname; // 作成したファイル名を保存
 
             string tempFolder = MyClass.ClsDB.GetSettings("TempFolder");
-            string _dummy = tempFolder + "\\" + newname;
-
-            Object filename = _dummy;
+            Object filename = tempFolder + "\\" + newname;
             // As with layouts, later saves go to the temp copy, and the copy is marked as
             // modified.
             doc.SaveAs2(ref filename, WdSaveFormat.wdFormatDocumentDefault);
