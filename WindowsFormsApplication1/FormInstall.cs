@@ -61,9 +61,9 @@ namespace WindowsFormsApplication1
         string User_Name = "";
         string User_Folder = "";
 
-        int[] arrayn = new int[6];
-        string[] arrays = { "Math", "Physical", "Chemistry", "Biology", "Earth", "Human" };
-        string[] arraym = { "数学", "物理", "化学", "生物", "地学", "科学と人間生活" };
+        int[] kyokaFlags = new int[6];
+        string[] kyokaCodes = { "Math", "Physical", "Chemistry", "Biology", "Earth", "Human" };
+        string[] kyokaNames = { "数学", "物理", "化学", "生物", "地学", "科学と人間生活" };
 
         public FormInstall()
         {
@@ -517,8 +517,8 @@ namespace WindowsFormsApplication1
                 }
                 //旧バージョンデータの取り込み
                 DataTable dtb;
-                // Each row's "code" should be one of the six codes in arrays. Any other code is
-                // ignored by the switch.
+                // Each row's "code" should be one of the six codes in kyokaCodes. Any other code
+                // is ignored by the switch.
                 dtb = ClsDB.GetDataSetInstallKyoka();
                 int intCnt = dtb.Rows.Count;
 
@@ -530,22 +530,22 @@ namespace WindowsFormsApplication1
                     switch (strkyoka)
                     {
                         case "Math":
-                            arrayn[0] = 1;
+                            kyokaFlags[0] = 1;
                             break;
                         case "Physical":
-                            arrayn[1] = 1;
+                            kyokaFlags[1] = 1;
                             break;
                         case "Chemistry":
-                            arrayn[2] = 1;
+                            kyokaFlags[2] = 1;
                             break;
                         case "Biology":
-                            arrayn[3] = 1;
+                            kyokaFlags[3] = 1;
                             break;
                         case "Earth":
-                            arrayn[4] = 1;
+                            kyokaFlags[4] = 1;
                             break;
                         case "Human":
-                            arrayn[5] = 1;
+                            kyokaFlags[5] = 1;
                             break;
                         default:
                             break;
@@ -556,26 +556,26 @@ namespace WindowsFormsApplication1
                     if (System.IO.File.Exists(tstfolderPath) == false)
                     {
                         // This clears the subject's own slot, so a subject whose Repository.sdf is
-                        // missing is not moved. A code outside arrays has no slot to clear.
-                        int intSlot = Array.IndexOf(arrays, strkyoka);
+                        // missing is not moved. A code outside kyokaCodes has no slot to clear.
+                        int intSlot = Array.IndexOf(kyokaCodes, strkyoka);
                         if (intSlot >= 0)
                         {
-                            arrayn[intSlot] = 0;
+                            kyokaFlags[intSlot] = 0;
                         }
                         string strForErrMessage;
                         strForErrMessage = ClsDB.SetKyokaUnInstalled2(strkyoka);
                     }
                 }
-                // Only subjects whose flag is still 1 are moved. Each slot i matches arrays[i]
-                // (folder code) and arraym[i] (display name), so all three arrays must keep the
-                // same order and length 6.
-                for (int i = 0; i < 6; i++)
+                // Only subjects whose flag is still 1 are moved. Each slot i matches
+                // kyokaCodes[i] (folder code) and kyokaNames[i] (display name), so all three
+                // arrays must keep the same order and length.
+                for (int i = 0; i < kyokaCodes.Length; i++)
                 {
-                    if (arrayn[i] == 1)
+                    if (kyokaFlags[i] == 1)
                     {
                         ArrayList alExFolder = new ArrayList();
                         string str1, strKyokaCode;
-                        strKyokaCode = arrays[i];
+                        strKyokaCode = kyokaCodes[i];
                         // KyokaID keeps the last subject moved, and that is saved below as
                         // CurrentKyoka. With Math and Biology installed, CurrentKyoka becomes
                         // "Biology".
@@ -616,7 +616,7 @@ namespace WindowsFormsApplication1
                         // counts subfolders only, while CopyDirectoryEX also counts the top
                         // folder, so the counter can reach total+1.
                         All_Folder_cnt = Directory.GetDirectories(sourceDirName, "*", SearchOption.AllDirectories).Count();
-                        strMess = arraym[i] + "提供問題フォルダ";
+                        strMess = kyokaNames[i] + "提供問題フォルダ";
                         Folder_cnt = 0;
                         // This throws if the old question path does not exist; the handler below
                         // shows the message and stops the migration.
